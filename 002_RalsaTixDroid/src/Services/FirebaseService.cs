@@ -1,0 +1,124 @@
+using System;
+
+using Android.App;
+using Android.Content;
+using Android.Graphics;
+using Android.Media;
+using Android.OS;
+using Android.Util;
+using AndroidX.Core.App;
+using Firebase.Messaging;
+using RalsaTix.Library.Repositories;
+
+namespace RalsaTix.Droid.Services
+{
+    /// <summary>
+    /// Registered for the FCM messaging event so incoming data and notification messages reach this
+    /// service.
+    /// </summary>
+    [Service]
+    [IntentFilter(new[] { "com.google.firebase.MESSAGING_EVENT" })]
+    public class FirebaseService : FirebaseMessagingService
+    {
+        // Raised with the new token as sender; TokenService subscribes here when no token is
+        // stored yet.
+        public static event EventHandler OnCreateToken;
+
+        public override void OnMessageReceived(RemoteMessage message)
+        {
+            base.OnMessageReceived(message);
+
+            // Every received message becomes a notification that opens the app when tapped.
+            this.CreateNotification(message, true);
+        }
+
+        public override void OnNewToken(string p0)
+        {
+            base.OnNewToken(p0);
+
+            // Stored before raising the event so later callers of TokenService get the token
+            // straight away.
+            MainActivity.TOKEN = p0;
+
+            OnCreateToken?.Invoke(p0, EventArgs.Empty);
+
+            Console.WriteLine("FIREBASE => Token_Refresh: " + p0);
+        }
+
+        public void CreateNotification(RemoteMessage message, bool openNew)
+        {
+            Intent intent = new Intent(Android.App.Application.Context, typeof(MainActivity));
+            intent.SetFlags(ActivityFlags.ClearTop);
+            string detail_text = "";
+            string content_text = "";
+            string disciplineId = "";
+
+            try
+            {
+                // Each key is read in its own try so a missing key leaves only that field empty.
+                disciplineId = message.Data["discipline_id"];
+            }
+            catch
+            {
+            }
+
+            try
+            {
+                detail_text = message.Data["author"];
+            }
+            catch
+            {
+
+            }
+
+            try
+            {
+                content_text = message.Data["title"];
+
+            }
+            catch
+            {
+            }
+
+            try
+            {
+                // Only a non-empty id is passed, so a tap without one just opens the app.
+                if (disciplineId != null && !string.IsNullOrEmpty(disciplineId))
+                {
+                    intent.PutExtra("DisciplineId", disciplineId);
+                }
+            }
+            catch
+            {
+
+            }
+
+            // Request code is always 0 and the flag is OneShot, so the intent can fire only once.
+            var pendingIntent = PendingIntent.GetActivity(Android.App.Application.Context, 0, intent, PendingIntentFlags.OneShot);
+            var soundUri = RingtoneManager.GetDefaultUri(RingtoneType.Notification);
+
+            global::Firebase.Messaging.RemoteMessage.Notification notification = message.GetNotification();
+
+            var bmp = BitmapFactory.DecodeResource(this.Resources, Resource.Mipmap.icon);
+
+            // Title comes from "title" and body from "author"; both stay empty when the keys are
+            // absent.
+            var notificationBuilder = new NotificationCompat.Builder(this)
+                .SetSmallIcon(Resource.Mipmap.notification_icon)
+                .SetLargeIcon(bmp)
+                .SetContentTitle(content_text)
+                .SetContentText(detail_text)
+                .SetAutoCancel(true)
+                .SetSound(soundUri);
+
+            if (openNew)
+            {
+                notificationBuilder.SetContentIntent(pendingIntent);
+            }
+
+            var notificationManager = NotificationManager.FromContext(Android.App.Application.Context);
+            // One fixed id is used, so each new notification replaces the previous one.
+            notificationManager.Notify(MainActivity.NOTIFICATION_ID, notificationBuilder.Build());
+        }
+    }
+}

@@ -1,0 +1,25 @@
+using System;
+using RalsaTix.Library.Interfaces;
+
+namespace RalsaTix.Droid.Services
+{
+    public class TokenService : ITokenService
+    {
+        /// <summary>
+        /// Calls back at once when a token exists; otherwise waits for FirebaseService to raise
+        /// OnCreateToken.
+        /// </summary>
+        public void Token(EventHandler OnTokenRefresh)
+        {
+            if (string.IsNullOrEmpty(MainActivity.TOKEN))
+            {
+                // Handlers are never removed, so each call adds another subscriber.
+                FirebaseService.OnCreateToken += OnTokenRefresh;
+            }
+            else
+            {
+                OnTokenRefresh(MainActivity.TOKEN, EventArgs.Empty);
+            }
+        }
+    }
+}
