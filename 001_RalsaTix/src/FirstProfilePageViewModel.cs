@@ -7,11 +7,9 @@ using SilentiumApps.Xamarin.Base.Managers;
 using SilentiumApps.Xamarin.Base.Support;
 using RalsaTix.Library.Managers;
 using RalsaTix.Library.Support;
-using RalsaTix.Library.Workers;
 using RalsaTix.Managers;
 using RalsaTix.Resources;
 using Xamarin.Forms;
-using RalsaTix.Library.Settings;
 using RalsaTix.Library.Interfaces;
 
 namespace RalsaTix

@@ -27,9 +27,9 @@ namespace RalsaTix.Models
             }
         }
         /// <summary>
-        /// The text before the name comes from the resource key "LocalizedResources".
+        /// The text before the name comes from the resource key "author_more_from".
         /// </summary>
-        public string MoreFromAuthorText => BaseSingleton<LocalizedResources>.Instance["LocalizedResources"] + " " + Name;
+        public string MoreFromAuthorText => BaseSingleton<LocalizedResources>.Instance["author_more_from"] + " " + Name;
         public string LocationInText
         {
             get 

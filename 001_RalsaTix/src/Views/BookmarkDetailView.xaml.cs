@@ -1,4 +1,3 @@
-using RalsaTix.Helpers;
 using RalsaTix.ViewModels;
 using RalsaTix.ViewModels.Views;
 using Xamarin.Forms;

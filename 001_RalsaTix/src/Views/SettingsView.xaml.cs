@@ -18,6 +18,7 @@ namespace RalsaTix.Views
             this.BindingContext = new SettingsViewModel();
             // BindingContext is assigned before InitializeComponent, so bindings in the layout
             // find the model when they are created.
+            // Builds the markup layout; named elements stay null until this runs.
             InitializeComponent();
         }
 	}

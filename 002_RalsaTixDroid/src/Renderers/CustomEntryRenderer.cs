@@ -1,6 +1,7 @@
 using Android.Content;
 using RalsaTix.Library.Controls;
 using Xamarin.Forms.Platform.Android;
+[assembly: Xamarin.Forms.ExportRenderer(typeof(EntryControl), typeof(RalsaTix.Droid.Renderers.CustomEntryRenderer))]
 
 namespace RalsaTix.Droid.Renderers
 {

@@ -1,6 +1,7 @@
 using Android.Content;
 using RalsaTix.Library.Controls;
 using Xamarin.Forms.Platform.Android;
+[assembly: Xamarin.Forms.ExportRenderer(typeof(LineSpacingLabel), typeof(RalsaTix.Droid.Renderers.CustomLineSpacingLabelRenderer))]
 
 namespace RalsaTix.Droid.Renderers
 {

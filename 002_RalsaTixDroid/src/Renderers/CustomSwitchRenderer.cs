@@ -3,6 +3,7 @@ using Android.Graphics;
 using Android.Widget;
 using RalsaTix.Library.Controls;
 using Xamarin.Forms.Platform.Android;
+[assembly: Xamarin.Forms.ExportRenderer(typeof(Xamarin.Forms.Switch), typeof(RalsaTix.Droid.Renderers.CustomSwitchRenderer))]
 
 namespace RalsaTix.Droid.Renderers
 {

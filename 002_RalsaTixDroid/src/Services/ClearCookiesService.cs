@@ -1,5 +1,6 @@
 using Android.Webkit;
 using RalsaTix.Library.Interfaces;
+[assembly: Xamarin.Forms.Dependency(typeof(RalsaTix.Droid.Services.ClearCookiesService))]
 
 namespace RalsaTix.Droid.Services
 {

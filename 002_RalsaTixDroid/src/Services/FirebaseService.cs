@@ -8,7 +8,6 @@ using Android.OS;
 using Android.Util;
 using AndroidX.Core.App;
 using Firebase.Messaging;
-using RalsaTix.Library.Repositories;
 
 namespace RalsaTix.Droid.Services
 {

@@ -11,6 +11,7 @@ using AndroidX.Core.Content;
 using RalsaTix.Library.Interfaces;
 using FileProvider = AndroidX.Core.Content.FileProvider;
 using JavaLang = Java.Lang;
+[assembly: Xamarin.Forms.Dependency(typeof(RalsaTix.Droid.Services.PictureService))]
 
 namespace RalsaTix.Droid.Services
 {

@@ -1,5 +1,6 @@
 using System;
 using RalsaTix.Library.Interfaces;
+[assembly: Xamarin.Forms.Dependency(typeof(RalsaTix.Droid.Services.TokenService))]
 
 namespace RalsaTix.Droid.Services
 {

@@ -8,7 +8,6 @@ namespace RalsaTix.Library.DataAccess
     using RalsaTix.Models;
     using SilentiumApps.Xamarin.Base.Services;
     using RalsaTix.Library.Managers;
-    using RalsaTix.Library.Support.Messages;
     using Xamarin.Forms;
     using Plugin.InAppBilling;
 

@@ -17,7 +17,7 @@ namespace RalsaTix.Library.DataAccess
     /// Demo data source. The list and bookmark readers return fixed sample data after a delay,
     /// while login, profile and write methods still call the web service through Network.
     /// </summary>
-    public class DummyDataAccess : IRemoteDataAccess
+    public class DummyDataAccess : RemoteDataAccess, IRemoteDataAccess
     {
         public async Task<LoginModel> Login(string code)
         {

@@ -7,13 +7,11 @@ using SilentiumApps.Xamarin.Base.Attributes;
 using Xamarin.Forms;
 using RalsaTix.Library.Managers;
 using RalsaTix.Resources;
-using RalsaTix.Library.Models;
 using RalsaTix.Library.Interfaces;
 using SilentiumApps.Xamarin.Base.Support;
 using RalsaTix.Models;
 using Plugin.InAppBilling;
 using RalsaTix.Library.Enums;
-using SilentiumApps.Xamarin.Base.Extensions;
 using RalsaTix.Library.Support;
 
 namespace RalsaTix.ViewModels.Views

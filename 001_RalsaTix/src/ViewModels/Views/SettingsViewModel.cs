@@ -8,7 +8,6 @@ using Xamarin.Forms;
 using RalsaTix.Library.Managers;
 using RalsaTix.Resources;
 using System.IO;
-using RalsaTix.Library.Models;
 using RalsaTix.Library.Interfaces;
 using RalsaTix.Models;
 using SilentiumApps.Xamarin.Base.Support;

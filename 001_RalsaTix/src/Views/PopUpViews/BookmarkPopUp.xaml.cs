@@ -3,8 +3,6 @@ using SilentiumApps.Xamarin.Base.Base;
 using SilentiumApps.Xamarin.Base.Services;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using static ProjEnums.ProjEnums;
-using RalsaTix.Library.Style;
 using RalsaTix.Models;
 using Device = Xamarin.Forms.Device;
 

@@ -1,0 +1,9 @@
+namespace RalsaTix.Library.Enums
+{
+    public enum SubscriptionInterval
+    {
+        Weekly,
+        Monthly,
+        Yearly
+    }
+}

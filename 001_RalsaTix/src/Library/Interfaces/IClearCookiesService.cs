@@ -1,0 +1,7 @@
+namespace RalsaTix.Library.Interfaces
+{
+    public interface IClearCookiesService
+    {
+        void Clear();
+    }
+}

@@ -1,0 +1,6 @@
+namespace RalsaTix.Library.Interfaces
+{
+    public interface IDbDataAccess
+    {
+    }
+}

@@ -1,0 +1,8 @@
+namespace RalsaTix.Library.Interfaces
+{
+    public interface IPageService
+    {
+        void SetStatusBarStyleToBlack();
+        void SetStatusBarStyleToLight();
+    }
+}

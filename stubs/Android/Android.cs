@@ -1,0 +1,326 @@
+// Stand-in for Mono.Android's core device surface: activities, services, intents, notifications
+// (the device's shade), the content resolver, cookies and the small OS types the app names.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using Android.Content;
+using Android.Database;
+using Android.OS;
+
+namespace Android.App
+{
+    public class Application : Context
+    {
+        public static Context Context { get; } = new Application();
+    }
+
+    public class Activity : Context
+    {
+        public Intent Intent { get; set; }
+
+        /// <summary>
+        /// Intents started for a result, with their request codes, for whoever holds the device to
+        /// answer through ReturnResult.
+        /// </summary>
+        public List<(Intent Intent, int RequestCode)> StartedForResult { get; } = new List<(Intent, int)>();
+
+        protected internal virtual void OnCreate(Bundle savedInstanceState)
+        {
+        }
+
+        public void StartActivityForResult(Intent intent, int requestCode)
+        {
+            StartedForResult.Add((intent, requestCode));
+        }
+
+        public void ReturnResult(int requestCode, Result resultCode, Intent data)
+        {
+            OnActivityResult(requestCode, resultCode, data);
+        }
+
+        protected virtual void OnActivityResult(int requestCode, Result resultCode, Intent data)
+        {
+        }
+    }
+
+    public class Service : Context
+    {
+    }
+
+    public enum Result
+    {
+        Canceled = 0,
+        Ok = -1
+    }
+
+    [AttributeUsage(AttributeTargets.Class)]
+    public sealed class ActivityAttribute : Attribute
+    {
+        public string Label { get; set; }
+        public string Icon { get; set; }
+        public bool MainLauncher { get; set; }
+    }
+
+    [AttributeUsage(AttributeTargets.Class)]
+    public sealed class ServiceAttribute : Attribute
+    {
+    }
+
+    [AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
+    public sealed class IntentFilterAttribute : Attribute
+    {
+        public IntentFilterAttribute(string[] actions)
+        {
+        }
+    }
+
+    [Flags]
+    public enum PendingIntentFlags
+    {
+        OneShot = 0x40000000
+    }
+
+    public class PendingIntent : Java.Lang.Object
+    {
+        public Intent Intent { get; private set; }
+
+        public static PendingIntent GetActivity(Context context, int requestCode, Intent intent, PendingIntentFlags flags)
+        {
+            return new PendingIntent { Intent = intent };
+        }
+    }
+
+    public class Notification : Java.Lang.Object
+    {
+        public string ContentTitle { get; set; }
+        public string ContentText { get; set; }
+        public PendingIntent ContentIntent { get; set; }
+    }
+
+    public class NotificationManager : Java.Lang.Object
+    {
+        private static readonly NotificationManager Shade = new NotificationManager();
+
+        /// <summary>
+        /// The notifications posted, by id; a new one with the same id replaces the old.
+        /// </summary>
+        public Dictionary<int, Notification> Posted { get; } = new Dictionary<int, Notification>();
+
+        public static NotificationManager FromContext(Context context)
+        {
+            return Shade;
+        }
+
+        public void Notify(int id, Notification notification)
+        {
+            Posted[id] = notification;
+        }
+    }
+}
+
+namespace Android.Content
+{
+    public class Context : Java.Lang.Object
+    {
+        public ContentResolver ContentResolver { get; } = new ContentResolver();
+        public Res.Resources Resources { get; } = new Res.Resources();
+
+        public Java.IO.File GetExternalFilesDir(string type)
+        {
+            var directory = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "android-device", "files", type));
+            return new Java.IO.File(directory.FullName);
+        }
+
+        /// <summary>
+        /// Starts the activity the intent names, as the device does on a launch or a tapped
+        /// notification.
+        /// </summary>
+        public void StartActivity(Intent intent)
+        {
+            var activity = (App.Activity)Activator.CreateInstance(intent.Component);
+            activity.Intent = intent;
+            activity.OnCreate(null);
+        }
+    }
+
+    [Flags]
+    public enum ActivityFlags
+    {
+        ClearTop = 0x4000000
+    }
+
+    public class Intent : Java.Lang.Object
+    {
+        public const string ActionPick = "android.intent.action.PICK";
+
+        public Intent()
+        {
+        }
+
+        public Intent(Context packageContext, System.Type type)
+        {
+            Component = type;
+        }
+
+        public Intent(string action, Net.Uri uri = null)
+        {
+            Action = action;
+            Data = uri;
+        }
+
+        public System.Type Component { get; }
+        public string Action { get; set; }
+        public Net.Uri Data { get; set; }
+        public string Type { get; private set; }
+        public ActivityFlags Flags { get; private set; }
+        public Dictionary<string, object> Extras { get; } = new Dictionary<string, object>();
+
+        public Intent SetFlags(ActivityFlags flags)
+        {
+            Flags = flags;
+            return this;
+        }
+
+        public Intent SetType(string type)
+        {
+            Type = type;
+            return this;
+        }
+
+        public Intent PutExtra(string name, object value)
+        {
+            Extras[name] = value;
+            return this;
+        }
+
+        public string GetStringExtra(string name)
+        {
+            return Extras.TryGetValue(name, out object value) ? value as string : null;
+        }
+    }
+
+    /// <summary>
+    /// Reads the file a uri names (a content uri's path is the file's path); a query answers one
+    /// row of zeros, i.e. no rotation.
+    /// </summary>
+    public class ContentResolver : Java.Lang.Object
+    {
+        public Stream OpenInputStream(Net.Uri uri)
+        {
+            return File.OpenRead(uri.Path);
+        }
+
+        public ICursor Query(Net.Uri uri, string[] projection, string selection, string[] selectionArgs, string sortOrder)
+        {
+            return new ZeroCursor(projection);
+        }
+
+        private class ZeroCursor : ICursor
+        {
+            private readonly string[] columns;
+
+            public ZeroCursor(string[] columns)
+            {
+                this.columns = columns;
+            }
+
+            public bool MoveToFirst() => true;
+            public int GetColumnIndex(string columnName) => Array.IndexOf(columns, columnName);
+            public int GetInt(int columnIndex) => 0;
+        }
+    }
+}
+
+namespace Android.Content.Res
+{
+    public class Resources : Java.Lang.Object
+    {
+    }
+}
+
+namespace Android.Database
+{
+    public interface ICursor
+    {
+        bool MoveToFirst();
+        int GetColumnIndex(string columnName);
+        int GetInt(int columnIndex);
+    }
+}
+
+namespace Android.Net
+{
+    public class Uri : Java.Lang.Object
+    {
+        private string uriString;
+
+        public string Path => System.Uri.UnescapeDataString(new System.Uri(uriString).AbsolutePath);
+
+        public static Uri Parse(string uriString)
+        {
+            return new Uri { uriString = uriString };
+        }
+
+        public static Uri FromFile(Java.IO.File file)
+        {
+            return Parse("file://" + file.AbsolutePath);
+        }
+
+        public override string ToString() => uriString;
+    }
+}
+
+namespace Android.OS
+{
+    public class Bundle : Java.Lang.Object
+    {
+    }
+
+    public static class Environment
+    {
+        public const string DirectoryPictures = "Pictures";
+    }
+}
+
+namespace Android.Runtime
+{
+    public static class ResourceIdManager
+    {
+        public static void UpdateIdValues()
+        {
+        }
+    }
+}
+
+namespace Android.Util
+{
+    // Named by FirebaseService's usings; nothing in it is called.
+    public static class Log
+    {
+    }
+}
+
+namespace Android.Webkit
+{
+    public class CookieManager : Java.Lang.Object
+    {
+        private readonly Dictionary<string, string> cookies = new Dictionary<string, string>();
+
+        public static CookieManager Instance { get; } = new CookieManager();
+
+        public void SetCookie(string url, string value)
+        {
+            cookies[url] = value;
+        }
+
+        public string GetCookie(string url)
+        {
+            return cookies.TryGetValue(url, out string value) ? value : null;
+        }
+
+        public void RemoveAllCookie()
+        {
+            cookies.Clear();
+        }
+    }
+}
