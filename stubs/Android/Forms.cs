@@ -61,6 +61,22 @@ namespace Xamarin.Forms
 
 namespace Xamarin.Forms.Platform.Android
 {
+    /// <summary>
+    /// The app's own storage (image cache), a folder under the app's data folder.
+    /// </summary>
+    internal class AppStore : IIsolatedStorageFile
+    {
+        private static readonly string Root = Path.Combine(System.Environment.GetEnvironmentVariable("RALSATIX_DATA_DIR") ?? System.Environment.GetFolderPath(System.Environment.SpecialFolder.LocalApplicationData), "store");
+
+        private static string Full(string path) => Path.Combine(Root, path);
+        public Task CreateDirectoryAsync(string path) => Task.FromResult(Directory.CreateDirectory(Full(path)));
+        public Task<bool> GetDirectoryExistsAsync(string path) => Task.FromResult(Directory.Exists(Full(path)));
+        public Task<bool> GetFileExistsAsync(string path) => Task.FromResult(File.Exists(Full(path)));
+        public Task<DateTimeOffset> GetLastWriteTimeAsync(string path) => Task.FromResult(new DateTimeOffset(File.GetLastWriteTimeUtc(Full(path))));
+        public Task<Stream> OpenFileAsync(string path, FileMode mode, FileAccess access) => OpenFileAsync(path, mode, access, FileShare.Read);
+        public Task<Stream> OpenFileAsync(string path, FileMode mode, FileAccess access, FileShare share) => Task.FromResult<Stream>(new FileStream(Full(path), mode, access, share));
+    }
+
     internal class AndroidPlatformServices : IPlatformServices
     {
         // Sizes in NamedSize order: Default, Micro, Small, Medium, Large, Body, Header, Title,
@@ -83,7 +99,7 @@ namespace Xamarin.Forms.Platform.Android
         public Color GetNamedColor(string name) => Color.Default;
         public SizeRequest GetNativeSize(VisualElement view, double widthConstraint, double heightConstraint) => new SizeRequest(Size.Zero);
         public Task<Stream> GetStreamAsync(Uri uri, CancellationToken cancellationToken) => new HttpClient().GetStreamAsync(uri, cancellationToken);
-        public IIsolatedStorageFile GetUserStoreForApplication() => null;
+        public IIsolatedStorageFile GetUserStoreForApplication() => new AppStore();
         public void OpenUriAction(Uri uri) => Forms.OpenedUri = uri;
 
         public void QuitApplication()
