@@ -60,6 +60,7 @@ public class JobTests
         Reset();
         Launch();
         Run<LoginPageViewModel>("DoRegister");
+        WaitFor(() => (All<WebView>().LastOrDefault()?.Source as UrlWebViewSource)?.Url == ConfigValues.RegistrationUrl, "the registration page");
         Navigate(PostForm(ConfigValues.RegistrationUrl, ("first_name", "Nia"), ("last_name", "Reed"), ("email", "nia@example.org"), ("password", "nia-pass")));
         WaitFor(() => All<WelcomePopUp>().Any(), "the welcome pop-up");
         Assert.NotEqual(0, Data.Session.UserId);

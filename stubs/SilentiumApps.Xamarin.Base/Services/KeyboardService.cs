@@ -1,5 +1,5 @@
-// Stand-in for SilentiumApps.Xamarin.Base (the maker's base library, not served): relays the
-// platform's keyboard shown/hidden notices (sender: boxed bool, true when shown) to the views.
+// Stand-in for SilentiumApps.Xamarin.Base (the maker's base library, not served): keeps the views'
+// keyboard shown/hidden handlers; the headless device shows no keyboard, so none is raised.
 using System;
 using SilentiumApps.Xamarin.Base.Base;
 
@@ -19,14 +19,6 @@ namespace SilentiumApps.Xamarin.Base.Services
         public void ClearKeyboardToggleActions()
         {
             KeyboardToggle = null;
-        }
-
-        /// <summary>
-        /// Called by the platform part when the keyboard appears or goes away.
-        /// </summary>
-        public void OnKeyboardToggle(bool isVisible)
-        {
-            KeyboardToggle?.Invoke(isVisible, EventArgs.Empty);
         }
     }
 }

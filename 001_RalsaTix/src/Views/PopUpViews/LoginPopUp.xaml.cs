@@ -7,7 +7,7 @@ using Xamarin.Forms.Xaml;
 namespace RalsaTix.Views.PopUpViews
 {
     /// <summary>
-    /// The web service's sign-in page. When it sends the web view to the redirect URI, the
+    /// The web service's sign-in (or registration) page. When it sends the web view to the redirect URI, the
     /// address's code goes to OnClose as the sender; the close button sends null.
     /// </summary>
     [XamlCompilation(XamlCompilationOptions.Compile)]
@@ -15,10 +15,14 @@ namespace RalsaTix.Views.PopUpViews
     {
         public event EventHandler OnClose;
 
-        public LoginPopUp()
+        public LoginPopUp() : this(ConfigValues.LoginUrl)
+        {
+        }
+
+        protected LoginPopUp(string url)
         {
             InitializeComponent();
-            webView.Source = ConfigValues.LoginUrl;
+            webView.Source = url;
         }
 
         public void Show()
@@ -45,7 +49,7 @@ namespace RalsaTix.Views.PopUpViews
         /// <summary>
         /// The decoded value of the address's code query parameter, or null when it has none.
         /// </summary>
-        internal static string GetCode(string url)
+        static string GetCode(string url)
         {
             var query = url.IndexOf('?') < 0 ? "" : url.Substring(url.IndexOf('?') + 1);
             foreach (var pair in query.Split('&'))
