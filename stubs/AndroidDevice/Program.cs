@@ -106,7 +106,8 @@ public static class Screen
         Page page = CurrentPage();
         var text = new StringBuilder();
         text.AppendLine("Page: " + page?.GetType().FullName);
-        text.AppendLine("Title: " + page?.Title);
+        // The layout page shows its view model's title; other pages their own.
+        text.AppendLine("Title: " + ((page?.BindingContext as RalsaTix.ViewModels.LayoutPageDetailViewModel)?.Title ?? page?.Title));
         foreach (string line in page == null ? Enumerable.Empty<string>() : Texts(page))
         {
             text.AppendLine("  " + line);

@@ -16,11 +16,8 @@ namespace Plugin.InAppBilling
 
     public class InAppBillingPurchase
     {
-        public string Id { get; set; }
         public string ProductId { get; set; }
         public string PurchaseToken { get; set; }
-        public string Payload { get; set; }
-        public DateTime TransactionDateUtc { get; set; }
     }
 
     public class InAppBillingPurchaseException : Exception

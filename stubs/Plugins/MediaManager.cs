@@ -1,6 +1,5 @@
 // Stand-in for the MediaManager (Plugin.MediaManager) audio player (not served here): a state
-// machine that raises StateChanged on each state change and plays no sound. FinishCurrent() lets
-// a test end the current item, raising MediaItemFinished.
+// machine that raises StateChanged on each state change and plays no sound.
 using System;
 using System.Threading.Tasks;
 using MediaManager.Library;
@@ -54,14 +53,6 @@ namespace MediaManager
         {
             SetState(MediaPlayerState.Stopped);
             return Task.CompletedTask;
-        }
-
-        public void FinishCurrent()
-        {
-            if (current != null)
-            {
-                MediaItemFinished?.Invoke(this, new MediaItemEventArgs(current));
-            }
         }
 
         internal void SetState(MediaPlayerState state)

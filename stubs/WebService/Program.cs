@@ -2,7 +2,7 @@
 // registration pages, the token endpoint, the api/v1 routes that 001's ConfigValues and
 // RemoteDataAccess call, and the pages the app opens in the browser. The data lives in memory,
 // loaded at start from the JSON file named by --data; nothing is written back. Store receipts are
-// refused, since the stores can't be reached either. See README.md.
+// refused, since the stores can't be reached either. See the root README.md.
 using System.Globalization;
 using System.Net;
 using System.Security.Cryptography;

@@ -89,6 +89,7 @@ public class JobTests
         Start("fay");
         Tap("Start");
         WaitFor(() => Phone.Page is FirstProfilePage, "the first profile page");
+        Assert.NotNull(((FirstProfilePageViewModel)Phone.Page.BindingContext).Photo);
         Type("Profile name", "");
         Run<FirstProfilePageViewModel>("OnSaveProfileTapped");
         Assert.Equal("Please enter a profile name.", Answer());
@@ -221,7 +222,7 @@ public class JobTests
         WaitText("Read on Monday.");
 
         Tap("Read the discipline");
-        WaitFor(() => Showing<DisciplinesDetailViewModel>().Discipline?.Id == "2", "the bookmarked discipline");
+        WaitFor(() => Showing<DisciplinesDetailViewModel>() is var read && read.Discipline?.Id == "2" && read.IsFavorite, "the bookmarked discipline");
         var shown = vm.Bookmarks;
         Tap("Bookmarks");
         WaitFor(() => vm.Bookmarks != shown && vm.Bookmarks?.Single().Note == "Read on Monday.", "the bookmarks from the server");

@@ -67,19 +67,19 @@ namespace RalsaTix.Managers
         }
 
         /// <summary>
-        /// Without a profile the first profile page opens; otherwise the layout page, which, once
-        /// the subscription is known, shows the reading carousel to subscribers and the
-        /// subscriptions page to the others.
+        /// Without a profile the first profile page opens; otherwise, once the subscription is
+        /// known, the layout page on the reading carousel for subscribers and on the subscriptions
+        /// page for the others.
         /// </summary>
         public async void DoLogin(bool hasProfile)
         {
             if (!hasProfile)
             {
-                Application.Current.MainPage = new FirstProfilePage();
+                var firstProfilePage = new FirstProfilePage();
+                ((IViewModel)firstProfilePage.BindingContext).Load();
+                Application.Current.MainPage = firstProfilePage;
                 return;
             }
-
-            ShowLayoutPage();
 
             bool hasSubscription;
             try
@@ -91,6 +91,7 @@ namespace RalsaTix.Managers
                 hasSubscription = BaseSingleton<DataManager>.Instance.HasSubcriptions;
             }
 
+            ShowLayoutPage();
             StartNavigation(hasSubscription, false, null);
         }
 

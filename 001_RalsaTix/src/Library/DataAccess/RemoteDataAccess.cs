@@ -112,9 +112,14 @@ namespace RalsaTix.Library.DataAccess
             return MapList(json, x => new DisciplineModel(x));
         }
 
+        /// <summary>
+        /// IsFavorite tells whether the user has bookmarked the discipline.
+        /// </summary>
         public async Task<DisciplineModel> GetDiscipline(string disciplineId)
         {
-            return new DisciplineModel((JObject)(await Get(string.Format(ConfigValues.WebServicesDiscipline, disciplineId)))["data"]);
+            var discipline = new DisciplineModel((JObject)(await Get(string.Format(ConfigValues.WebServicesDiscipline, disciplineId)))["data"]);
+            discipline.IsFavorite = await CheckDisciplineBookmark(disciplineId);
+            return discipline;
         }
 
         public async Task<LectionaryWeekModel> GetDisciplineLectionaryWeek(string disciplineId)

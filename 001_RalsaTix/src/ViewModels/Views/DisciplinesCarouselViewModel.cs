@@ -73,8 +73,10 @@ namespace RalsaTix.ViewModels.Views
 
                 if (disciplines != null && disciplines.Count > 0)
                 {
-                    DisciplineViewList = disciplines.Select(d => (View)new DisciplinesDetailView(d)).ToList();
+                    // The position goes first: the carousel's position command then finds no
+                    // list, and only LoadDetail below loads the detail.
                     CarouselPositon = pageArgs?.DisciplinePositionList ?? 0;
+                    DisciplineViewList = disciplines.Select(d => (View)new DisciplinesDetailView(d)).ToList();
                     LoadDetail(CarouselPositon);
                 }
             }
