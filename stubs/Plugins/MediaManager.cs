@@ -1,5 +1,6 @@
 // Stand-in for the MediaManager (Plugin.MediaManager) audio player (not served here): a state
-// machine that raises StateChanged on each state change and plays no sound.
+// machine that raises StateChanged on each state change and plays no sound. FinishCurrent() ends
+// the current item as the device would at its end, raising MediaItemFinished.
 using System;
 using System.Threading.Tasks;
 using MediaManager.Library;
@@ -53,6 +54,14 @@ namespace MediaManager
         {
             SetState(MediaPlayerState.Stopped);
             return Task.CompletedTask;
+        }
+
+        public void FinishCurrent()
+        {
+            if (current != null)
+            {
+                MediaItemFinished?.Invoke(this, new MediaItemEventArgs(current));
+            }
         }
 
         internal void SetState(MediaPlayerState state)

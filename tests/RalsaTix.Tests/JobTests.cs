@@ -191,6 +191,10 @@ public class JobTests
         WaitFor(() => vm.IsAudioPlaying && CrossMediaManager.Current.State == MediaPlayerState.Playing, "the audio to play");
         Tap("Listen");
         WaitFor(() => !vm.IsAudioPlaying && CrossMediaManager.Current.State == MediaPlayerState.Paused, "the audio to pause");
+        Tap("Listen");
+        WaitFor(() => vm.IsAudioPlaying, "the audio to resume");
+        CrossMediaManager.Current.FinishCurrent();
+        WaitFor(() => !vm.IsAudioPlaying && CrossMediaManager.Current.State == MediaPlayerState.Stopped, "the audio to end");
 
         Tap("Bookmark");
         Type("Write a note (optional)", "Keep this");
