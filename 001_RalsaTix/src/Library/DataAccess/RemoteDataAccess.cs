@@ -254,18 +254,23 @@ namespace RalsaTix.Library.DataAccess
 
         public async Task DeleteMobilePushNotfication()
         {
-            await BaseSingleton<Network>.Instance.CallApi(string.Format(ConfigValues.WebServiceNotificationRegistrationsByType, "mobile_push"), null, HttpMethodsEnum.Delete);
+            await DeleteNotification("mobile_push");
         }
 
         public async Task DeleteEmailNotfication()
         {
-            await BaseSingleton<Network>.Instance.CallApi(string.Format(ConfigValues.WebServiceNotificationRegistrationsByType, "email"), null, HttpMethodsEnum.Delete);
+            await DeleteNotification("email");
         }
 
         private async Task<bool> HasNotification(string type)
         {
             var json = await Get(string.Format(ConfigValues.WebServiceNotificationRegistrationsByType, type));
             return ((JArray)json["data"]).Count > 0;
+        }
+
+        private async Task DeleteNotification(string type)
+        {
+            await BaseSingleton<Network>.Instance.CallApi(string.Format(ConfigValues.WebServiceNotificationRegistrationsByType, type), null, HttpMethodsEnum.Delete);
         }
 
         private async Task CreateNotification(NotificationChannelModel channel, string address)
