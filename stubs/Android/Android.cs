@@ -71,7 +71,10 @@ namespace Android.App
     {
         public IntentFilterAttribute(string[] actions)
         {
+            Actions = actions;
         }
+
+        public string[] Actions { get; }
     }
 
     [Flags]
@@ -132,14 +135,25 @@ namespace Android.Content
         }
 
         /// <summary>
+        /// Whether an activity has started in this run; clearing the app's data (the tests' reset)
+        /// makes the next start a first one again.
+        /// </summary>
+        public static bool HasStarted { get; set; }
+
+        /// <summary>
         /// Starts the activity the intent names, as the device does on a launch or a tapped
-        /// notification.
+        /// notification. On the first start Firebase hands the app's messaging services a new token.
         /// </summary>
         public void StartActivity(Intent intent)
         {
             var activity = (App.Activity)Activator.CreateInstance(intent.Component);
             activity.Intent = intent;
             activity.OnCreate(null);
+            if (!HasStarted)
+            {
+                HasStarted = true;
+                Firebase.Messaging.FirebaseMessagingService.NewToken(intent.Component.Assembly);
+            }
         }
     }
 
@@ -304,23 +318,10 @@ namespace Android.Webkit
 {
     public class CookieManager : Java.Lang.Object
     {
-        private readonly Dictionary<string, string> cookies = new Dictionary<string, string>();
-
         public static CookieManager Instance { get; } = new CookieManager();
-
-        public void SetCookie(string url, string value)
-        {
-            cookies[url] = value;
-        }
-
-        public string GetCookie(string url)
-        {
-            return cookies.TryGetValue(url, out string value) ? value : null;
-        }
 
         public void RemoveAllCookie()
         {
-            cookies.Clear();
         }
     }
 }

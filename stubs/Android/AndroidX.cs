@@ -1,6 +1,9 @@
 // Stand-in for the AndroidX (core) and Firebase Messaging bindings: notification builder, file
-// provider, and the messaging service with the messages it receives.
+// provider, and the messaging service with the messages and tokens it receives.
+using System;
 using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
 using Android.App;
 using Android.Content;
 
@@ -62,6 +65,18 @@ namespace Firebase.Messaging
 {
     public class FirebaseMessagingService : Service
     {
+        /// <summary>
+        /// Gives each service the app declares for the messaging event (its [IntentFilter], as the
+        /// manifest lists it) a new random token.
+        /// </summary>
+        internal static void NewToken(Assembly app)
+        {
+            foreach (var type in app.GetTypes().Where(t => t.GetCustomAttributes<IntentFilterAttribute>().Any(f => f.Actions.Contains("com.google.firebase.MESSAGING_EVENT"))))
+            {
+                ((FirebaseMessagingService)Activator.CreateInstance(type)).OnNewToken(Guid.NewGuid().ToString("N"));
+            }
+        }
+
         public virtual void OnMessageReceived(RemoteMessage message)
         {
         }

@@ -83,6 +83,7 @@ public static class Phone
             BaseSingleton<DataManager>.Instance.IsNewSession = true;
         }
         BaseSingleton<Network>.Instance.Token = null;
+        Context.HasStarted = false;
         Forms.Alerts.Clear();
         Forms.ActionSheets.Clear();
         CrossInAppBilling.Current.Purchases.Clear();

@@ -145,6 +145,9 @@ public class JobTests
         ((Entry)Type("Search disciplines", "shepherd")).SendCompleted();
         WaitFor(() => vm.DisciplineList.Count == 1, "the search result");
         Assert.Equal("The Shepherd's Care", vm.DisciplineList[0].Title);
+        ((Entry)Type("Search disciplines", "shepherd & wolf")).SendCompleted();
+        WaitFor(() => vm.DisciplineList.Count == 0, "the empty search result");
+        WaitText("No disciplines found.");
 
         Run<DisciplinesViewModel>("OnCloseSearchBox");
         Assert.False(vm.IsFilterVisible);
@@ -268,7 +271,6 @@ public class JobTests
     public void Settings()
     {
         Start("gus");
-        new FirebaseService().OnNewToken("token-gus");
         Tap("Settings");
         var vm = Showing<SettingsViewModel>();
         WaitFor(() => vm.ProfileName == "gus" && !vm.IsLoading, "the settings");

@@ -317,6 +317,7 @@ namespace RalsaTix.Library.Managers
         public async Task<List<DisciplineModel>> GetFilterDisciplines(int page,string filter)
         {
             var lang = "en";
+            filter = Uri.EscapeDataString(filter);
 
             bool fromCache;
             var result = CacheData.GetFilterDisciplines(lang, page, filter, out fromCache);
