@@ -118,11 +118,9 @@ namespace RalsaTix
 
 
 
-                       // The stream is created once and captured, so the lambda handed to
-                       // ImageSource returns the same instance each time it is called.
-                       Stream stream = new MemoryStream(arguments);
-
-                       Photo = ImageSource.FromStream(() => stream);
+                       // The lambda handed to ImageSource makes a new stream each time it is
+                       // called, so a reload reads the picture from its start.
+                       Photo = ImageSource.FromStream(() => new MemoryStream(arguments));
 
                        // The photo is kept as a data URI, which is what gets passed to
                        // SaveProfileChanges. A camera image of 3 bytes becomes a 4-character
@@ -137,9 +135,7 @@ namespace RalsaTix
                {
                    byte[] arguments = (byte[])sender;
 
-                   Stream stream = new MemoryStream(arguments);
-
-                   Photo = ImageSource.FromStream(() => stream);
+                   Photo = ImageSource.FromStream(() => new MemoryStream(arguments));
 
                    this.NewProfileImage = "data:image/jpg;base64," + Convert.ToBase64String(arguments);
 
@@ -179,10 +175,11 @@ namespace RalsaTix
                     }
                     catch
                     {
+                        // A failed check stops the save; the catches below show the error.
+                        throw;
                     }
 
-                    // Reached when the name is not taken and also when the uniqueness check threw,
-                    // because that exception is swallowed above. A false result leaves the screen
+                    // Reached only when the name is not taken. A false result leaves the screen
                     // open with no alert.
                     if (await BaseSingleton<DataManager>.Instance.SaveProfileChanges(this.NewProfileImage, Name))
                     {

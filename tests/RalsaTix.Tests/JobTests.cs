@@ -19,6 +19,7 @@ using RalsaTix.ViewModels;
 using RalsaTix.ViewModels.Views;
 using RalsaTix.Views.PopUpViews;
 using SilentiumApps.Xamarin.Base.Base;
+using SilentiumApps.Xamarin.Base.Support;
 using Xamarin.Forms;
 using Xunit;
 using static Phone;
@@ -135,16 +136,22 @@ public class JobTests
         Tap("Disciplines");
         var vm = Showing<DisciplinesViewModel>();
         WaitFor(() => vm.DisciplineList?.Count == 3, "the first page");
+        Run<LayoutPageDetailViewModel>("ExecuteSearch");
+        Assert.True(vm.IsFilterVisible);
+        Type("Search disciplines", "shepherd");
         var list = All<ListView>().Single();
-        list.SendCellAppearing(((ITemplatedItemsView<Cell>)list).TemplatedItems.Last());
+        void ScrollToEnd() => list.SendCellAppearing(((ITemplatedItemsView<Cell>)list).TemplatedItems.Last());
+        ScrollToEnd();
         WaitFor(() => vm.DisciplineList.Count == 4, "the second page");
         WaitText("Light in the Darkness");
 
-        Run<LayoutPageDetailViewModel>("ExecuteSearch");
-        Assert.True(vm.IsFilterVisible);
         ((Entry)Type("Search disciplines", "shepherd")).SendCompleted();
         WaitFor(() => vm.DisciplineList.Count == 1, "the search result");
         Assert.Equal("The Shepherd's Care", vm.DisciplineList[0].Title);
+        Type("Search disciplines", "");
+        ScrollToEnd();
+        WaitFor(() => !vm.IsLoadingNewElements, "the end of the search results");
+        Assert.Single(vm.DisciplineList);
         ((Entry)Type("Search disciplines", "shepherd & wolf")).SendCompleted();
         WaitFor(() => vm.DisciplineList.Count == 0, "the empty search result");
         WaitText("No disciplines found.");
@@ -160,7 +167,7 @@ public class JobTests
         Start("dan");
         var vm = Vm<DisciplinesDetailViewModel>();
         WaitText("4 comments");
-        WaitText("Grace Miller");
+        WaitText("More from Grace Miller");
         WaitText("Fourth Sunday in Lent");
         WaitFor(() => vm.Comments?.Count == 3, "the first comments");
         Tap("Show more comments");
@@ -227,6 +234,15 @@ public class JobTests
         Tap("Save");
         Assert.Equal("Your note has been saved.", Answer());
         WaitText("Read on Monday.");
+        string token = BaseSingleton<Network>.Instance.Token;
+        BaseSingleton<Network>.Instance.Token = "expired";
+        Tap("Save note");
+        Type("Write a note (optional)", "Never saved.");
+        Tap("Save");
+        Assert.Equal("Something went wrong. Please try again.", Answer());
+        BaseSingleton<Network>.Instance.Token = token;
+        WaitFor(() => !detail.IsSavingData, "the failed save");
+        Assert.Equal("Read on Monday.", detail.Note);
 
         Tap("Read the discipline");
         WaitFor(() => Showing<DisciplinesDetailViewModel>() is var read && read.Discipline?.Id == "2" && read.IsFavorite, "the bookmarked discipline");

@@ -232,7 +232,7 @@ public class RuleTests : IDisposable
     }
 
     [Fact]
-    public void Cached_search_pages_without_a_page_count_read_as_empty()
+    public void Cached_search_pages_without_a_page_count_keep_their_items_and_the_last_count()
     {
         App();
         Cached(Url(ConfigValues.WebServicesFilterDisciplines, "en", 1, "rest"), new { data = new[] { Discipline("1") }, meta = new { page_count = 2 } });
@@ -240,8 +240,9 @@ public class RuleTests : IDisposable
 
         Assert.Single(Data.CacheData.GetFilterDisciplines("en", 1, "rest", out _));
         Assert.Equal(2, Data.GetDisciplinesSearchCountPage());
-        Assert.Empty(Data.CacheData.GetFilterDisciplines("en", 1, "calm", out var valid));
+        Assert.Single(Data.CacheData.GetFilterDisciplines("en", 1, "calm", out var valid));
         Assert.True(valid);
+        Assert.Equal(2, Data.GetDisciplinesSearchCountPage());
     }
 
     [Fact]

@@ -182,9 +182,8 @@ namespace RalsaTix.Library.DataAccess
         }
 
         /// <summary>
-        /// Unlike GetDisciplines, the search page count is read outside its own try, so a missing
-        /// "meta.page_count" throws before the loop and returns an empty list even when "data"
-        /// holds items.
+        /// As in GetDisciplines, the search page count is optional: a missing or non-integer
+        /// "meta.page_count" is ignored and the list is still filled.
         /// </summary>
         public List<DisciplineModel> GetFilterDisciplines(string appLanguage, int pageNumber, string filter, out bool isValid)
         {
@@ -203,7 +202,13 @@ namespace RalsaTix.Library.DataAccess
 
                 var results = (JArray)response.JsonObjectResponse["data"];
                 
-                BaseSingleton<DataManager>.Instance.SetDisciplinesSearchCountPage((int)response.JsonObjectResponse["meta"]["page_count"]);
+                try
+                {
+                    BaseSingleton<DataManager>.Instance.SetDisciplinesSearchCountPage((int)response.JsonObjectResponse["meta"]["page_count"]);
+                }
+                catch
+                {
+                }
 
                 foreach (JObject result in results)
                 {

@@ -108,7 +108,14 @@ namespace RalsaTix.Library.DataAccess
         public async Task<List<DisciplineModel>> GetFilterDisciplines(string appLanguage, int pageNumber, string filter)
         {
             var json = await Get(string.Format(ConfigValues.WebServicesFilterDisciplines, appLanguage, pageNumber, filter));
-            BaseSingleton<DataManager>.Instance.SetDisciplinesSearchCountPage((int)json["meta"]["page_count"]);
+            // The page count is optional, as CacheDataAccess reads it.
+            try
+            {
+                BaseSingleton<DataManager>.Instance.SetDisciplinesSearchCountPage((int)json["meta"]["page_count"]);
+            }
+            catch
+            {
+            }
             return MapList(json, x => new DisciplineModel(x));
         }
 

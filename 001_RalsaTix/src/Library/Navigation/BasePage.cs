@@ -139,8 +139,8 @@ namespace RalsaTix.Library.Navigation
             }
             else
             {
-                // ViewId is not updated here, unlike SetView, so the same id can trigger the
-                // switch again.
+                // Like SetView, the switch records the new id and tells the host about this page,
+                // whose view changed.
                 if (args != null && ViewId != args.InternalId && Views != null && Views.Count > 0)
                 {
                     // An index outside the view list is swallowed here, leaving the view
@@ -148,7 +148,8 @@ namespace RalsaTix.Library.Navigation
                     try
                     {
                         CurrentView = Views[args.InternalId].View;
-                        Delegate.ChangeView(page);
+                        ViewId = args.InternalId;
+                        Delegate.ChangeView(this);
                     }
                     catch { }
                 }

@@ -142,15 +142,21 @@ namespace RalsaTix.ViewModels.Views
                     {
                         BaseSingleton<SilentiumApps.Xamarin.Base.Managers.AlertManager>.Instance.ShowAlert(Resources["bookmarkdetail_updatemessage_text"], Resources["bookmarkdetail_updatemessage_title"], Resources["exception_accept_button_text"]);
                     }
+                    else
+                    {
+                        result = null;
+                        BaseSingleton<SilentiumApps.Xamarin.Base.Managers.AlertManager>.Instance.ShowAlert(Resources["exception_message"], Resources["exception_error_title"], Resources["exception_accept_button_text"]);
+                    }
                 }
             }
             catch (Exception)
             {
+                result = null;
                 BaseSingleton<SilentiumApps.Xamarin.Base.Managers.AlertManager>.Instance.ShowAlert(Resources["exception_message"], Resources["exception_error_title"], Resources["exception_accept_button_text"]);
             }
 
-            // The displayed bookmark and note take the edited values even when the update returned
-            // false or threw, as long as the cast succeeded.
+            // The displayed bookmark and note take the edited values only when the update was
+            // saved.
             if (result != null)
             {
                 Bookmark = result;

@@ -225,11 +225,11 @@ namespace RalsaTix.ViewModels.Views
                     else
                     {
                         BaseSingleton<AlertManager>.Instance.ShowAlert(Resources["exception_message"], Resources["exception_error_title"], Resources["exception_accept_button_text"]);
-                        // On a failed fetch this goes back to the list, but execution continues.
-                        // Discipline keeps its previous value, or stays null and throws below into
-                        // the generic catch.
+                        // On a failed fetch this goes back to the list and stops, so the previous
+                        // discipline is not loaded again under this id.
                         BaseSingleton<PageManager>.Instance.GoDisciplinesPage(null, false);
                         this.IsLoading = false;
+                        return;
                     }
                     disciplineId = arguments.DisciplineId;
                 }
@@ -246,14 +246,17 @@ namespace RalsaTix.ViewModels.Views
                         BaseSingleton<AlertManager>.Instance.ShowAlert(Resources["exception_message"], Resources["exception_error_title"], Resources["exception_accept_button_text"]);
                         BaseSingleton<PageManager>.Instance.GoDisciplinesPage(null, false);
                         this.IsLoading = false;
+                        return;
                     }
                     disciplineId = CarouselDisciplineModel.Id;
                 }
                 // The title is set on the main thread because this part can run after an await on
-                // another thread.
+                // another thread. It is read here, so a missing discipline throws into the generic
+                // catch below rather than on the main thread.
+                string title = Discipline.MediationDateText;
                 Device.BeginInvokeOnMainThread(() =>
                 {
-                    BaseSingleton<PageManager>.Instance.SetTitle(Discipline.MediationDateText);
+                    BaseSingleton<PageManager>.Instance.SetTitle(title);
                 });
                 IsFavorite = Discipline.IsFavorite;
                 // Author, lectionary week and profile are fetched only when the resolved id
@@ -270,9 +273,9 @@ namespace RalsaTix.ViewModels.Views
                     this.CommentCount = Discipline.CommentsCount;
                     if (this.Discipline != null)
                     {
-                        // Each secondary fetch has its own empty catch, so a failure in one leaves
-                        // that property at its previous value without stopping the others or the
-                        // comments.
+                        // Each secondary fetch has its own catch, so a failure in one does not stop
+                        // the others or the comments. A failed author or lectionary week is cleared
+                        // rather than left from the previous discipline.
                         try
                         {
                             AuthorModel author = await BaseSingleton<DataManager>.Instance.GetAuthor(this.Discipline.Id);
@@ -283,16 +286,17 @@ namespace RalsaTix.ViewModels.Views
                         }
                         catch
                         {
+                            Author = null;
                         }
                         try
                         {
                             LectionaryWeek = await BaseSingleton<DataManager>.Instance.GetDisciplineLectionaryWeek(this.Discipline.Id);
-                            // HasAudio is only recomputed when the lectionary fetch succeeds. A
-                            // throw leaves the value from the previous discipline.
                             HasAudio = LectionaryWeek != null && LectionaryWeek.AudioUrl != null && !string.IsNullOrEmpty(LectionaryWeek.AudioUrl);
                         }
                         catch
                         {
+                            LectionaryWeek = null;
+                            HasAudio = false;
                         }
                         try
                         {
@@ -486,11 +490,8 @@ namespace RalsaTix.ViewModels.Views
                         BookmarkModel bookmark = (BookmarkModel)s;
                         if (bookmark != null)
                         {
+                            // SaveBookmark marks the discipline as favorite once it is saved.
                             SaveBookmark(bookmark);
-                            // Set right after SaveBookmark starts, because SaveBookmark is async
-                            // void and cannot be awaited. The flag turns true even if the save
-                            // then fails.
-                            this.IsFavorite = true;
                         }
                     });
 
@@ -535,17 +536,24 @@ namespace RalsaTix.ViewModels.Views
             if (!IsLoadMoreCommentsLoading)
             {
                 IsLoadMoreCommentsLoading = true;
-                // The page number is incremented before the request. If the request throws, the
-                // page is skipped on the next call.
+                // The page number is incremented before the request and taken back if it fails,
+                // so the next call asks for the same page.
                 this.commentPage++;
-                List<CommentModel> comments = await BaseSingleton<DataManager>.Instance.GetComments(this.Discipline.Id, commentPage);
-                this.allComments.AddRange(comments);
-                Device.BeginInvokeOnMainThread(()=>
+                try
                 {
-                    // The same list instance is assigned again after being mutated, marshalled to
-                    // the main thread.
-                    this.Comments = allComments;
-                });
+                    List<CommentModel> comments = await BaseSingleton<DataManager>.Instance.GetComments(this.Discipline.Id, commentPage);
+                    this.allComments.AddRange(comments);
+                    Device.BeginInvokeOnMainThread(()=>
+                    {
+                        // The same list instance is assigned again after being mutated, marshalled to
+                        // the main thread.
+                        this.Comments = allComments;
+                    });
+                }
+                catch
+                {
+                    this.commentPage--;
+                }
                 IsLoadMoreCommentsLoading = false;
             }
         }
@@ -588,9 +596,8 @@ namespace RalsaTix.ViewModels.Views
         {
             if (LectionaryWeek != null && LectionaryWeek.AudioUrl != null && !string.IsNullOrEmpty(LectionaryWeek.AudioUrl))
             {
-                // A handler is added on every tap and never removed, so repeated taps register it
-                // several times. It only sets IsAudioPlaying, so the duplicates have no further
-                // effect.
+                // Removed before it is added, so repeated taps keep a single handler.
+                MediaManager.CrossMediaManager.Current.StateChanged -= OnDisciplineAudioStateChanged;
                 MediaManager.CrossMediaManager.Current.StateChanged += OnDisciplineAudioStateChanged;
 
                 // A single button toggles playback: playing pauses, paused resumes, and any other
@@ -611,13 +618,22 @@ namespace RalsaTix.ViewModels.Views
                     else
                     {
                         IsAudioLoading = true;
-                        // The lectionary week's title is used as the media title shown by the
-                        // player.
-                        IMediaItem mediaItem = await MediaManager.CrossMediaManager.Current.Extractor.CreateMediaItem(this.LectionaryWeek.AudioUrl);
-                        mediaItem.Title = LectionaryWeek.Title;
-                        await MediaManager.CrossMediaManager.Current.Play(mediaItem);
+                        try
+                        {
+                            // The lectionary week's title is used as the media title shown by the
+                            // player.
+                            IMediaItem mediaItem = await MediaManager.CrossMediaManager.Current.Extractor.CreateMediaItem(this.LectionaryWeek.AudioUrl);
+                            mediaItem.Title = LectionaryWeek.Title;
+                            await MediaManager.CrossMediaManager.Current.Play(mediaItem);
+                        }
+                        catch (Exception)
+                        {
+                            BaseSingleton<AlertManager>.Instance.ShowAlert(Resources["exception_message"], Resources["exception_error_title"], Resources["exception_accept_button_text"]);
+                        }
                         IsAudioLoading = false;
                     }
+                    // Removed before it is added, so a finished or stopped item leaves no duplicate.
+                    MediaManager.CrossMediaManager.Current.MediaItemFinished -= OnDisciplineAudioFinished;
                     MediaManager.CrossMediaManager.Current.MediaItemFinished += OnDisciplineAudioFinished;
                 }
             }
@@ -636,6 +652,7 @@ namespace RalsaTix.ViewModels.Views
             try
             {
                 await BaseSingleton<DataManager>.Instance.SaveBookmark(bookmark);
+                this.IsFavorite = true;
                 BaseSingleton<AlertManager>.Instance.ShowAlert(Resources["bookmark_ok"], "", Resources["exception_accept_button_text"]);
             }
             catch (Exception ex)

@@ -23,11 +23,15 @@ namespace RalsaTix.ViewModels.Views
     public class DisciplinesViewModel : BaseViewModel, IViewModel
     {
         /// <summary>
-        /// True until the first Refresh. That first call runs a full Load, and later calls only
-        /// rebuild the existing list.
+        /// True until the first Refresh. That first call runs a full Load, as does a later one while
+        /// the list is missing; other calls only rebuild the existing list.
         /// </summary>
         private bool isFirsTime;
         private bool filterApplied;
+        /// <summary>
+        /// The text of the search that is applied; later pages of its results use it.
+        /// </summary>
+        private string appliedFilter;
         /// <summary>
         /// Tells the carousel page whether the list changed since it was last opened, so it
         /// rebuilds its items. It is cleared after each navigation.
@@ -121,8 +125,8 @@ namespace RalsaTix.ViewModels.Views
         {
             TitlePage = Resources["disciplinelist_title"];
             BaseSingleton<PageManager>.Instance.SetSearchButton(true);
-            // This subscribes again on every Load, so OpenSearchBox can run several times per tap.
-            // It only sets a flag, so this has no further effect.
+            // Removed before it is added, so repeated loads keep a single subscription.
+            BaseSingleton<PageManager>.Instance.OnSearchIconTapped -= OpenSearchBox;
             BaseSingleton<PageManager>.Instance.OnSearchIconTapped += OpenSearchBox;
             this.IsFilterVisible = false;
             this.Filter = "";
@@ -200,7 +204,7 @@ namespace RalsaTix.ViewModels.Views
          */
         public async void Refresh(BasePageArgs args = null)
         {
-            if (isFirsTime)
+            if (isFirsTime || DisciplineList == null)
             {
                 // Load is async void and is not awaited, so isFirsTime is cleared before loading
                 // finishes.
@@ -246,39 +250,50 @@ namespace RalsaTix.ViewModels.Views
 
                 List<DisciplineModel> disciplineList = new List<DisciplineModel>();
                 
-                // A non-empty filter pages through search results instead of the plain list, each
-                // against its own page count.
-                if (!string.IsNullOrEmpty(Filter))
+                try
                 {
-                    int pagesCount = BaseSingleton<DataManager>.Instance.GetDisciplinesSearchCountPage();
-                    // The counter is incremented even past the last page. Later calls then keep
-                    // failing the check and add nothing.
-                    searchPage++;
-                    if (searchPage <= pagesCount)
+                    // An applied search pages through its results instead of the plain list, each
+                    // against its own page count, whatever the search box holds now.
+                    if (filterApplied)
                     {
-                        disciplineList = await BaseSingleton<DataManager>.Instance.GetFilterDisciplines(searchPage, Filter);
+                        int pagesCount = BaseSingleton<DataManager>.Instance.GetDisciplinesSearchCountPage();
+                        // The counter is incremented even past the last page. Later calls then keep
+                        // failing the check and add nothing.
+                        searchPage++;
+                        if (searchPage <= pagesCount)
+                        {
+                            disciplineList = await BaseSingleton<DataManager>.Instance.GetFilterDisciplines(searchPage, appliedFilter);
+                        }
+                    }
+                    else
+                    {
+                        int pagesCount = BaseSingleton<DataManager>.Instance.GetDisciplinesCountPage();
+                        page++;
+                        if (page <= pagesCount)
+                        {
+                            disciplineList = await BaseSingleton<DataManager>.Instance.GetDisciplines(page);
+                        }
+                    }
+
+                    foreach (DisciplineModel discipline in disciplineList)
+                    {
+                        this.DisciplineList.Add(discipline);
+                    }
+
+                    // The backup is refreshed only for unfiltered pages, so search results never
+                    // overwrite the list restored on close.
+                    if (!filterApplied)
+                    {
+                        BackUpDisciplineList = new ObservableCollection<DisciplineModel>(DisciplineList);
                     }
                 }
-                else
+                catch
                 {
-                    int pagesCount = BaseSingleton<DataManager>.Instance.GetDisciplinesCountPage();
-                    page++;
-                    if (page <= pagesCount)
-                    {
-                        disciplineList = await BaseSingleton<DataManager>.Instance.GetDisciplines(page);
-                    }
-                }
-
-                foreach (DisciplineModel discipline in disciplineList)
-                {
-                    this.DisciplineList.Add(discipline);
-                }
-
-                // The backup is refreshed only for unfiltered pages, so search results never
-                // overwrite the list restored on close.
-                if (string.IsNullOrEmpty(Filter))
-                {
-                    BackUpDisciplineList = new ObservableCollection<DisciplineModel>(DisciplineList);
+                    // A failed page is asked for again on the next call.
+                    if (filterApplied)
+                        searchPage--;
+                    else
+                        page--;
                 }
 
                 IsLoadingNewElements = false;
@@ -326,6 +341,7 @@ namespace RalsaTix.ViewModels.Views
             {
                 this.filterApplied = true;
                 string filter = this.Filter;
+                this.appliedFilter = filter;
                 this.searchPage = 1;
                 try
                 {
@@ -339,7 +355,14 @@ namespace RalsaTix.ViewModels.Views
                         DisciplineList = new ObservableCollection<DisciplineModel>(disciplineList);
                     }
                 }
-                catch { }
+                catch (ServerException ex)
+                {
+                    BaseSingleton<AlertManager>.Instance.ShowAlert(ex.Message, Resources["exception_error_title"], Resources["exception_accept_button_text"]);
+                }
+                catch (Exception)
+                {
+                    BaseSingleton<AlertManager>.Instance.ShowAlert(Resources["exception_message"], Resources["exception_error_title"], Resources["exception_accept_button_text"]);
+                }
                 IsLoading = false;
                 EmptyData = DisciplineList == null || DisciplineList.Count == 0;
             }

@@ -80,6 +80,14 @@ namespace RalsaTix.ViewModels.Views
 				// screen passes true for the same call.
 				var profile = await BaseSingleton<DataManager>.Instance.GetProfile(false);
 
+				// Set before the profile is read, so no profile shows the empty state.
+				EmptyData = (profile == null);
+				if (EmptyData)
+				{
+					IsLoading = false;
+					return;
+				}
+
                 // Keeps the page manager's subscribed mode in step with the profile each time this
                 // screen loads.
                 BaseSingleton<PageManager>.Instance.ChangeSubscriptedMode(profile.HasSubcriptions, false);
@@ -126,10 +134,6 @@ namespace RalsaTix.ViewModels.Views
                                                                    willExpires);
 					}
 				}
-
-				// Set after the profile has already been read above, so this only records the
-				// result of a load that got this far.
-				EmptyData = (profile == null);
 			}
 			catch(ServerException ex)
 			{

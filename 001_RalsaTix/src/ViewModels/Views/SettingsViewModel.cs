@@ -150,10 +150,9 @@ namespace RalsaTix.ViewModels.Views
 					{
                         byte[] payload = (byte[])s;
 
-						Stream stream = new MemoryStream(payload);
-						// The stream is captured and handed back by the factory; it is created
-						// once per picture and never rewound.
-						Photo = ImageSource.FromStream(() => stream);
+						// The factory makes a new stream on each call, so a reload reads the
+						// picture from its start.
+						Photo = ImageSource.FromStream(() => new MemoryStream(payload));
 						// The data URI is always labelled image/jpg, whatever format the bytes are
 						// actually in.
 						NewProfileImage = "data:image/jpg;base64," + Convert.ToBase64String(payload, 0, payload.Length);
@@ -166,8 +165,7 @@ namespace RalsaTix.ViewModels.Views
                     {
                         byte[] payload = (byte[])s;
 
-                        Stream stream = new MemoryStream(payload);
-                        Photo = ImageSource.FromStream(() => stream);
+                        Photo = ImageSource.FromStream(() => new MemoryStream(payload));
                         NewProfileImage = "data:image/jpg;base64," + Convert.ToBase64String(payload, 0, payload.Length);
 
                     }));

@@ -92,9 +92,9 @@ namespace RalsaTix.ViewModels.Views
 				}
 				else
 				{
-                    // A null profile logs the member out; after that, reading Profile below uses
-                    // any earlier value or throws, and a throw ends as the generic alert.
+                    // A null profile logs the member out, and nothing more is read from it.
                     BaseSingleton<PageManager>.Instance.DoLogout();
+                    return;
 				}
 
                 var subs = Profile.ValidSubscription;
