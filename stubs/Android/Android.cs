@@ -80,16 +80,46 @@ namespace Android.App
     [Flags]
     public enum PendingIntentFlags
     {
-        OneShot = 0x40000000
+        OneShot = 0x40000000,
+        UpdateCurrent = 0x8000000,
+        Immutable = 0x4000000,
+        Mutable = 0x2000000
     }
 
+    /// <summary>
+    /// The system keeps pending intents: asked again for the same request code, target and flags,
+    /// it hands back the one it holds, whose extras only UpdateCurrent replaces.
+    /// </summary>
     public class PendingIntent : Java.Lang.Object
     {
+        private static readonly Dictionary<(int, Type, string, string, string, PendingIntentFlags), PendingIntent> Held = new Dictionary<(int, Type, string, string, string, PendingIntentFlags), PendingIntent>();
+
         public Intent Intent { get; private set; }
 
         public static PendingIntent GetActivity(Context context, int requestCode, Intent intent, PendingIntentFlags flags)
         {
-            return new PendingIntent { Intent = intent };
+            // The app targets API 33 (its manifest), so from Android 12 on it must say whether the
+            // intent is mutable.
+            if (Build.VERSION.SdkInt >= BuildVersionCodes.S && (flags & (PendingIntentFlags.Immutable | PendingIntentFlags.Mutable)) == 0)
+            {
+                throw new ArgumentException("Targeting S+ (version 31 and above) requires that one of FLAG_IMMUTABLE or FLAG_MUTABLE be specified when creating a PendingIntent.");
+            }
+
+            var key = (requestCode, intent.Component, intent.Action, intent.Data?.ToString(), intent.Type, flags & ~PendingIntentFlags.UpdateCurrent);
+            if (!Held.TryGetValue(key, out PendingIntent pending))
+            {
+                Held[key] = pending = new PendingIntent { Intent = intent };
+            }
+            else if (flags.HasFlag(PendingIntentFlags.UpdateCurrent))
+            {
+                pending.Intent.Extras.Clear();
+                foreach (var extra in intent.Extras)
+                {
+                    pending.Intent.Extras[extra.Key] = extra.Value;
+                }
+            }
+
+            return pending;
         }
     }
 
@@ -293,6 +323,24 @@ namespace Android.OS
     public static class Environment
     {
         public const string DirectoryPictures = "Pictures";
+    }
+
+    public class Build : Java.Lang.Object
+    {
+        public class VERSION
+        {
+            /// <summary>
+            /// The device runs Android 12L.
+            /// </summary>
+            public static BuildVersionCodes SdkInt => BuildVersionCodes.SV2;
+        }
+    }
+
+    public enum BuildVersionCodes
+    {
+        O = 26,
+        S = 31,
+        SV2 = 32
     }
 }
 

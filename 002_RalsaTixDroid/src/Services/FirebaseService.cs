@@ -92,8 +92,10 @@ namespace RalsaTix.Droid.Services
 
             }
 
-            // Request code is always 0 and the flag is OneShot, so the intent can fire only once.
-            var pendingIntent = PendingIntent.GetActivity(Android.App.Application.Context, 0, intent, PendingIntentFlags.OneShot);
+            // Request code is always 0 and the flag is OneShot, so the intent can fire only once;
+            // UpdateCurrent gives a still untapped one this push's discipline id, and Android 12 and
+            // newer require the mutability flag.
+            var pendingIntent = PendingIntent.GetActivity(Android.App.Application.Context, 0, intent, PendingIntentFlags.OneShot | PendingIntentFlags.UpdateCurrent | PendingIntentFlags.Immutable);
             var soundUri = RingtoneManager.GetDefaultUri(RingtoneType.Notification);
 
             global::Firebase.Messaging.RemoteMessage.Notification notification = message.GetNotification();
