@@ -125,14 +125,32 @@ namespace Android.App
 
     public class Notification : Java.Lang.Object
     {
+        public string ChannelId { get; set; }
         public string ContentTitle { get; set; }
         public string ContentText { get; set; }
         public PendingIntent ContentIntent { get; set; }
     }
 
+    public enum NotificationImportance
+    {
+        Default = 3
+    }
+
+    public class NotificationChannel : Java.Lang.Object
+    {
+        public NotificationChannel(string id, string name, NotificationImportance importance)
+        {
+            Id = id;
+        }
+
+        public string Id { get; }
+    }
+
     public class NotificationManager : Java.Lang.Object
     {
         private static readonly NotificationManager Shade = new NotificationManager();
+
+        private readonly HashSet<string> channels = new HashSet<string>();
 
         /// <summary>
         /// The notifications posted, by id; a new one with the same id replaces the old.
@@ -144,8 +162,21 @@ namespace Android.App
             return Shade;
         }
 
+        public void CreateNotificationChannel(NotificationChannel channel)
+        {
+            channels.Add(channel.Id);
+        }
+
+        /// <summary>
+        /// From Android 8 on, a notification whose channel the app has not created is dropped.
+        /// </summary>
         public void Notify(int id, Notification notification)
         {
+            if (Build.VERSION.SdkInt >= BuildVersionCodes.O && !channels.Contains(notification.ChannelId))
+            {
+                return;
+            }
+
             Posted[id] = notification;
         }
     }

@@ -19,6 +19,11 @@ namespace AndroidX.Core.App
             {
             }
 
+            public Builder(Context context, string channelId)
+            {
+                notification.ChannelId = channelId;
+            }
+
             public Builder SetSmallIcon(int icon) => this;
             public Builder SetLargeIcon(Android.Graphics.Bitmap icon) => this;
             public Builder SetAutoCancel(bool autoCancel) => this;

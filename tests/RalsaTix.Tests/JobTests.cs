@@ -358,6 +358,7 @@ public class JobTests
         Showing<DisciplinesCarouselViewModel>();
         // An earlier push stays untapped; the later one's tap opens its own discipline.
         new FirebaseService().OnMessageReceived(new RemoteMessage(new Dictionary<string, string> { ["discipline_id"] = "2", ["title"] = "A Good Samaritan" }));
+        Assert.Equal("A Good Samaritan", NotificationManager.FromContext(Android.App.Application.Context).Posted[MainActivity.NOTIFICATION_ID].ContentTitle);
         new FirebaseService().OnMessageReceived(new RemoteMessage(new Dictionary<string, string> { ["discipline_id"] = "3", ["title"] = "Loved Without Condition", ["author"] = "Grace Miller" }));
         var notification = NotificationManager.FromContext(Android.App.Application.Context).Posted[MainActivity.NOTIFICATION_ID];
         Assert.Equal("Loved Without Condition", notification.ContentTitle);

@@ -19,6 +19,8 @@ namespace RalsaTix.Droid.Services
     [IntentFilter(new[] { "com.google.firebase.MESSAGING_EVENT" })]
     public class FirebaseService : FirebaseMessagingService
     {
+        const string CHANNEL_ID = "push_notifications";
+
         // Raised with the new token as sender; TokenService subscribes here when no token is
         // stored yet.
         public static event EventHandler OnCreateToken;
@@ -104,7 +106,7 @@ namespace RalsaTix.Droid.Services
 
             // Title comes from "title" and body from "author"; both stay empty when the keys are
             // absent.
-            var notificationBuilder = new NotificationCompat.Builder(this)
+            var notificationBuilder = new NotificationCompat.Builder(this, CHANNEL_ID)
                 .SetSmallIcon(Resource.Mipmap.notification_icon)
                 .SetLargeIcon(bmp)
                 .SetContentTitle(content_text)
@@ -118,6 +120,11 @@ namespace RalsaTix.Droid.Services
             }
 
             var notificationManager = NotificationManager.FromContext(Android.App.Application.Context);
+            // Android 8 and newer drop a notification whose channel does not exist.
+            if (Build.VERSION.SdkInt >= BuildVersionCodes.O)
+            {
+                notificationManager.CreateNotificationChannel(new NotificationChannel(CHANNEL_ID, "Push notifications", NotificationImportance.Default));
+            }
             // One fixed id is used, so each new notification replaces the previous one.
             notificationManager.Notify(MainActivity.NOTIFICATION_ID, notificationBuilder.Build());
         }
