@@ -13,7 +13,7 @@ namespace RalsaTix.Droid.Renderers
         }
 
         /// <summary>
-        /// Set only when there was no previous element, then reused on later element changes.
+        /// Set on each new element, so a reused renderer reads the label it now shows.
         /// </summary>
         protected LineSpacingLabel LineSpacingLabel { get; private set; }
 
@@ -21,7 +21,7 @@ namespace RalsaTix.Droid.Renderers
         {
             base.OnElementChanged(e);
 
-            if (e.OldElement == null)
+            if (e.NewElement != null)
             {
                 // Cast fails if this renderer is attached to a plain Label.
                 LineSpacingLabel = (LineSpacingLabel)base.Element;

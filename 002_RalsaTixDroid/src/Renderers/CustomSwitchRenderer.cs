@@ -46,7 +46,9 @@ namespace RalsaTix.Droid.Renderers
                     this.Control.ThumbDrawable.SetColorFilter(whiteColor, PorterDuff.Mode.Multiply);
                 }
 
-                // Subscribed on each element change; Dispose removes only one subscription.
+                // Unsubscribed first so a reused renderer keeps one subscription, which Dispose
+                // removes.
+                this.Control.CheckedChange -= this.OnCheckedChange;
                 this.Control.CheckedChange += this.OnCheckedChange;
             }
         }
