@@ -302,6 +302,7 @@ namespace Android.Content
             public bool MoveToFirst() => true;
             public int GetColumnIndex(string columnName) => Array.IndexOf(columns, columnName);
             public int GetInt(int columnIndex) => 0;
+            public void Close() { }
         }
     }
 }
@@ -320,6 +321,7 @@ namespace Android.Database
         bool MoveToFirst();
         int GetColumnIndex(string columnName);
         int GetInt(int columnIndex);
+        void Close();
     }
 }
 

@@ -111,13 +111,12 @@ namespace RalsaTix.Droid.Services
         }
 
         /// <summary>
-        /// Reads the MediaStore orientation column; -1 when the row is missing, and then still
-        /// rotates by -1.
+        /// Reads the MediaStore orientation column; -1 when the row is missing, which leaves the
+        /// image unrotated.
         /// </summary>
         private Bitmap RotateBitmap(Android.Net.Uri uri, Bitmap bitmap)
         {
             String[] projection = { MediaStore.Images.ImageColumns.Orientation };
-            // The cursor is not closed here.
             ICursor cr = MainActivity.Context.ContentResolver.Query(uri, projection, null, null, null);
 
             int orientation = -1;
@@ -126,10 +125,11 @@ namespace RalsaTix.Droid.Services
             {
                 orientation = cr.GetInt(cr.GetColumnIndex(projection[0]));
             }
+            cr?.Close();
 
             Matrix matrix = new Matrix();
 
-            if (orientation != 0)
+            if (orientation > 0)
             {
                 matrix.PreRotate(orientation);
             }
