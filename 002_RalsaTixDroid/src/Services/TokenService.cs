@@ -14,7 +14,8 @@ namespace RalsaTix.Droid.Services
         {
             if (string.IsNullOrEmpty(MainActivity.TOKEN))
             {
-                // Handlers are never removed, so each call adds another subscriber.
+                // Removed first so a handler passed again is subscribed once; it stays for refreshes.
+                FirebaseService.OnCreateToken -= OnTokenRefresh;
                 FirebaseService.OnCreateToken += OnTokenRefresh;
             }
             else
