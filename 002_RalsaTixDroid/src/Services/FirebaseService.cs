@@ -19,6 +19,8 @@ namespace RalsaTix.Droid.Services
     [IntentFilter(new[] { "com.google.firebase.MESSAGING_EVENT" })]
     public class FirebaseService : FirebaseMessagingService
     {
+        const string CHANNEL_ID = "push_notifications";
+
         // Raised with the new token as sender; TokenService subscribes here when no token is
         // stored yet.
         public static event EventHandler OnCreateToken;
@@ -92,8 +94,10 @@ namespace RalsaTix.Droid.Services
 
             }
 
-            // Request code is always 0 and the flag is OneShot, so the intent can fire only once.
-            var pendingIntent = PendingIntent.GetActivity(Android.App.Application.Context, 0, intent, PendingIntentFlags.OneShot);
+            // Request code is always 0 and the flag is OneShot, so the intent can fire only once;
+            // UpdateCurrent gives a still untapped one this push's discipline id, and Android 12 and
+            // newer require the mutability flag.
+            var pendingIntent = PendingIntent.GetActivity(Android.App.Application.Context, 0, intent, PendingIntentFlags.OneShot | PendingIntentFlags.UpdateCurrent | PendingIntentFlags.Immutable);
             var soundUri = RingtoneManager.GetDefaultUri(RingtoneType.Notification);
 
             global::Firebase.Messaging.RemoteMessage.Notification notification = message.GetNotification();
@@ -102,7 +106,7 @@ namespace RalsaTix.Droid.Services
 
             // Title comes from "title" and body from "author"; both stay empty when the keys are
             // absent.
-            var notificationBuilder = new NotificationCompat.Builder(this)
+            var notificationBuilder = new NotificationCompat.Builder(this, CHANNEL_ID)
                 .SetSmallIcon(Resource.Mipmap.notification_icon)
                 .SetLargeIcon(bmp)
                 .SetContentTitle(content_text)
@@ -116,6 +120,11 @@ namespace RalsaTix.Droid.Services
             }
 
             var notificationManager = NotificationManager.FromContext(Android.App.Application.Context);
+            // Android 8 and newer drop a notification whose channel does not exist.
+            if (Build.VERSION.SdkInt >= BuildVersionCodes.O)
+            {
+                notificationManager.CreateNotificationChannel(new NotificationChannel(CHANNEL_ID, "Push notifications", NotificationImportance.Default));
+            }
             // One fixed id is used, so each new notification replaces the previous one.
             notificationManager.Notify(MainActivity.NOTIFICATION_ID, notificationBuilder.Build());
         }
