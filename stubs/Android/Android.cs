@@ -387,14 +387,6 @@ namespace Android.Runtime
     }
 }
 
-namespace Android.Util
-{
-    // Named by FirebaseService's usings; nothing in it is called.
-    public static class Log
-    {
-    }
-}
-
 namespace Android.Webkit
 {
     public class CookieManager : Java.Lang.Object

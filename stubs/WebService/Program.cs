@@ -1,5 +1,5 @@
 // Stand-in for the app's web service, which can't be reached from here: the OAuth sign-in and
-// registration pages, the token endpoint, the api/v1 routes that 001's ConfigValues and
+// registration pages, the token endpoint, the api/v1 routes that RalsaTix's ConfigValues and
 // RemoteDataAccess call, and the pages the app opens in the browser. The data lives in memory,
 // loaded at start from the JSON file named by --data; nothing is written back. Store receipts are
 // refused, since the stores can't be reached either. See the root README.md.

@@ -1,5 +1,4 @@
 using Android.Content;
-using RalsaTix.Library.Controls;
 using Xamarin.Forms.Platform.Android.AppCompat;
 [assembly: Xamarin.Forms.ExportRenderer(typeof(Xamarin.Forms.Picker), typeof(RalsaTix.Droid.Renderers.CustomPickerRenderer))]
 

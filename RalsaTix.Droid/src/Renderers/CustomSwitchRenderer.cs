@@ -1,7 +1,6 @@
 using Android.Content;
 using Android.Graphics;
 using Android.Widget;
-using RalsaTix.Library.Controls;
 using Xamarin.Forms.Platform.Android;
 [assembly: Xamarin.Forms.ExportRenderer(typeof(Xamarin.Forms.Switch), typeof(RalsaTix.Droid.Renderers.CustomSwitchRenderer))]
 

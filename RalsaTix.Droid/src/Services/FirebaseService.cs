@@ -5,7 +5,6 @@ using Android.Content;
 using Android.Graphics;
 using Android.Media;
 using Android.OS;
-using Android.Util;
 using AndroidX.Core.App;
 using Firebase.Messaging;
 
@@ -33,25 +32,25 @@ namespace RalsaTix.Droid.Services
             this.CreateNotification(message, true);
         }
 
-        public override void OnNewToken(string p0)
+        public override void OnNewToken(string token)
         {
-            base.OnNewToken(p0);
+            base.OnNewToken(token);
 
             // Stored before raising the event so later callers of TokenService get the token
             // straight away.
-            MainActivity.TOKEN = p0;
+            MainActivity.TOKEN = token;
 
-            OnCreateToken?.Invoke(p0, EventArgs.Empty);
+            OnCreateToken?.Invoke(token, EventArgs.Empty);
 
-            Console.WriteLine("FIREBASE => Token_Refresh: " + p0);
+            Console.WriteLine("FIREBASE => Token_Refresh: " + token);
         }
 
         public void CreateNotification(RemoteMessage message, bool openNew)
         {
             Intent intent = new Intent(Android.App.Application.Context, typeof(MainActivity));
             intent.SetFlags(ActivityFlags.ClearTop);
-            string detail_text = "";
-            string content_text = "";
+            string author = "";
+            string title = "";
             string disciplineId = "";
 
             try
@@ -65,7 +64,7 @@ namespace RalsaTix.Droid.Services
 
             try
             {
-                detail_text = message.Data["author"];
+                author = message.Data["author"];
             }
             catch
             {
@@ -74,7 +73,7 @@ namespace RalsaTix.Droid.Services
 
             try
             {
-                content_text = message.Data["title"];
+                title = message.Data["title"];
 
             }
             catch
@@ -84,7 +83,7 @@ namespace RalsaTix.Droid.Services
             try
             {
                 // Only a non-empty id is passed, so a tap without one just opens the app.
-                if (disciplineId != null && !string.IsNullOrEmpty(disciplineId))
+                if (!string.IsNullOrEmpty(disciplineId))
                 {
                     intent.PutExtra("DisciplineId", disciplineId);
                 }
@@ -100,8 +99,6 @@ namespace RalsaTix.Droid.Services
             var pendingIntent = PendingIntent.GetActivity(Android.App.Application.Context, 0, intent, PendingIntentFlags.OneShot | PendingIntentFlags.UpdateCurrent | PendingIntentFlags.Immutable);
             var soundUri = RingtoneManager.GetDefaultUri(RingtoneType.Notification);
 
-            global::Firebase.Messaging.RemoteMessage.Notification notification = message.GetNotification();
-
             var bmp = BitmapFactory.DecodeResource(this.Resources, Resource.Mipmap.icon);
 
             // Title comes from "title" and body from "author"; both stay empty when the keys are
@@ -109,8 +106,8 @@ namespace RalsaTix.Droid.Services
             var notificationBuilder = new NotificationCompat.Builder(this, CHANNEL_ID)
                 .SetSmallIcon(Resource.Mipmap.notification_icon)
                 .SetLargeIcon(bmp)
-                .SetContentTitle(content_text)
-                .SetContentText(detail_text)
+                .SetContentTitle(title)
+                .SetContentText(author)
                 .SetAutoCancel(true)
                 .SetSound(soundUri);
 

@@ -6,11 +6,9 @@ using Android.Graphics;
 using Android.Media;
 using Android.OS;
 using Android.Provider;
-using Android.Webkit;
 using AndroidX.Core.Content;
 using RalsaTix.Library.Interfaces;
 using FileProvider = AndroidX.Core.Content.FileProvider;
-using JavaLang = Java.Lang;
 [assembly: Xamarin.Forms.Dependency(typeof(RalsaTix.Droid.Services.PictureService))]
 
 namespace RalsaTix.Droid.Services
@@ -37,7 +35,7 @@ namespace RalsaTix.Droid.Services
         /// <summary>
         /// Authority passed to FileProvider; it must match the provider declared in the manifest.
         /// </summary>
-        private readonly string PackageName = "com.thesolbemex.Disciplines.fileprovider";
+        private readonly string FileProviderAuthority = "com.thesolbemex.Disciplines.fileprovider";
 
         public void TakePhoto(EventHandler onResult)
         {
@@ -59,7 +57,7 @@ namespace RalsaTix.Droid.Services
             // called.
             if (file != null)
             {
-                pictureUri = FileProvider.GetUriForFile(MainActivity.Context, this.PackageName, file);
+                pictureUri = FileProvider.GetUriForFile(MainActivity.Context, this.FileProviderAuthority, file);
                 intent.PutExtra(MediaStore.ExtraOutput, pictureUri);
 
                 MainActivity.Context.StartActivityForResult(intent, CameraCode);
@@ -116,16 +114,16 @@ namespace RalsaTix.Droid.Services
         /// </summary>
         private Bitmap RotateBitmap(Android.Net.Uri uri, Bitmap bitmap)
         {
-            String[] projection = { MediaStore.Images.ImageColumns.Orientation };
-            ICursor cr = MainActivity.Context.ContentResolver.Query(uri, projection, null, null, null);
+            string[] projection = { MediaStore.Images.ImageColumns.Orientation };
+            ICursor cursor = MainActivity.Context.ContentResolver.Query(uri, projection, null, null, null);
 
             int orientation = -1;
 
-            if (cr != null && cr.MoveToFirst())
+            if (cursor != null && cursor.MoveToFirst())
             {
-                orientation = cr.GetInt(cr.GetColumnIndex(projection[0]));
+                orientation = cursor.GetInt(cursor.GetColumnIndex(projection[0]));
             }
-            cr?.Close();
+            cursor?.Close();
 
             Matrix matrix = new Matrix();
 
@@ -135,9 +133,7 @@ namespace RalsaTix.Droid.Services
             }
 
             // Always returns a new bitmap, even when the matrix is identity.
-            Android.Graphics.Bitmap _bitmap = Android.Graphics.Bitmap.CreateBitmap(bitmap, 0, 0, bitmap.Width, bitmap.Height, matrix, true);
-
-            return _bitmap;
+            return Bitmap.CreateBitmap(bitmap, 0, 0, bitmap.Width, bitmap.Height, matrix, true);
         }
 
         private void Instance_ActivityResult_Camera(int requestCode, Android.App.Result resultCode, Intent intent)
@@ -238,9 +234,7 @@ namespace RalsaTix.Droid.Services
             var storageDir = MainActivity.Context.GetExternalFilesDir(Android.OS.Environment.DirectoryPictures);
             // Temp name gets a unique suffix, e.g. tur123456.jpg, in app-specific Pictures
             // storage.
-            Java.IO.File image = Java.IO.File.CreateTempFile("tur", ".jpg", storageDir);
-
-            return image;
+            return Java.IO.File.CreateTempFile("tur", ".jpg", storageDir);
         }
     }
 }
