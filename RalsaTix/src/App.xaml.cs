@@ -39,7 +39,7 @@ namespace RalsaTix
             }
             else
             {
-                BaseSingleton<PageManager>.Instance.InitWithOutSession();
+                BaseSingleton<PageManager>.Instance.InitWithoutSession();
             }
         }
 

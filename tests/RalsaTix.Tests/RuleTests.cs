@@ -191,8 +191,8 @@ public class RuleTests : IDisposable
         try
         {
             var discipline = new DisciplineModel { MeditationDate = "2021-03-15" };
-            Assert.Equal(("Lunes - 03/15/2021", "03/15/2021"), (discipline.MediationDateText, discipline.MediationDateSmallText));
-            Assert.Equal("", new DisciplineModel { MeditationDate = "soon" }.MediationDateText);
+            Assert.Equal(("Lunes - 03/15/2021", "03/15/2021"), (discipline.MeditationDateText, discipline.MeditationDateSmallText));
+            Assert.Equal("", new DisciplineModel { MeditationDate = "soon" }.MeditationDateText);
         }
         finally
         {
@@ -341,20 +341,20 @@ public class RuleTests : IDisposable
     {
         var remote = App();
         var sent = new List<string>();
-        remote.Answers["CreateMobilePushNotfication"] = a => { sent.Add(((NotificationChannelModel)a[0]).Id + "/" + a[1]); return null; };
+        remote.Answers["CreateMobilePushNotification"] = a => { sent.Add(((NotificationChannelModel)a[0]).Id + "/" + a[1]); return null; };
         var channels = Url(ConfigValues.WebServiceNotificationChannel, "en", "mobile_push");
         object Channel(int id) => new { id, type = "mobile_push", attributes = new { name = "Push", relevant_preferences = "", locale = "en" } };
 
         Data.NotificationToken = "device-1";
         Cached(channels, new { data = new object[0] });
-        await Data.CreateMobilePushNotfication();
+        await Data.CreateMobilePushNotification();
         Data.NotificationToken = null;
         Cached(channels, new { data = new[] { Channel(4), Channel(5) } });
-        await Data.CreateMobilePushNotfication();
+        await Data.CreateMobilePushNotification();
         Assert.Empty(sent);
 
         Data.NotificationToken = "device-1";
-        await Data.CreateMobilePushNotfication();
+        await Data.CreateMobilePushNotification();
         Assert.Equal(new[] { "4/device-1" }, sent);
     }
 

@@ -50,7 +50,7 @@ namespace RalsaTix.Managers
             NavigationManager.OnMultiView += OnMultiView;
         }
 
-        public void InitWithOutSession()
+        public void InitWithoutSession()
         {
             Application.Current.MainPage = new LoginPage();
         }
@@ -99,7 +99,7 @@ namespace RalsaTix.Managers
         {
             BaseSingleton<DataManager>.Instance.CleanSessionAndConfigurations();
             DependencyService.Get<IClearCookiesService>()?.Clear();
-            InitWithOutSession();
+            InitWithoutSession();
         }
 
         void ShowLayoutPage()

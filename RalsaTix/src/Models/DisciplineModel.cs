@@ -27,7 +27,7 @@ namespace RalsaTix.Models
         public string FormattedBody => Body;
         public string FormattedPrayer => Prayer;
 
-        public string MediationDateText
+        public string MeditationDateText
         {
             get
             {
@@ -42,7 +42,7 @@ namespace RalsaTix.Models
                 return CultureInfo.CurrentCulture.TextInfo.ToTitleCase(_time.ToLower());
             }
         }
-        public string MediationDateSmallText
+        public string MeditationDateSmallText
         {
             get
             {

@@ -111,7 +111,7 @@ namespace RalsaTix.ViewModels
                 IsLoading = true;
                 // IsLoading is reset in each non-completed branch and in the catches; on Completed
                 // it is left to DoLoginFacebookAction to clear.
-                var result = await CrossFacebookClient.Current.LoginAsync(ConfigValues.FacebookPermisions);
+                var result = await CrossFacebookClient.Current.LoginAsync(ConfigValues.FacebookPermissions);
 
                 switch (result.Status)
                 {

@@ -415,7 +415,7 @@ namespace RalsaTix.Library.DataAccess
         /// <summary>
         /// Takes an author id; entries that fail to map are skipped one by one.
         /// </summary>
-        public List<BlogPostModel> GetBlogSpotByAuthorId(string authorId, out bool isValid)
+        public List<BlogPostModel> GetBlogPostsByAuthorId(string authorId, out bool isValid)
         {
             List<BlogPostModel> models = new List<BlogPostModel>();
             isValid = false;

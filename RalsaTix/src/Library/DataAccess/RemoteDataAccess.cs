@@ -147,7 +147,7 @@ namespace RalsaTix.Library.DataAccess
             return new BibleVerseModel((JObject)(await Get(string.Format(ConfigValues.WebServiceBibleVerses, bibleVerseId)))["data"]);
         }
 
-        public async Task<List<BlogPostModel>> GetBlogSpotByAuthorId(string authorId)
+        public async Task<List<BlogPostModel>> GetBlogPostsByAuthorId(string authorId)
         {
             return MapList(await Get(string.Format(ConfigValues.WebServicesBlogPostsDisciplines, authorId)), x => new BlogPostModel(x));
         }
@@ -213,7 +213,7 @@ namespace RalsaTix.Library.DataAccess
             return true;
         }
 
-        public async Task<bool> DeleteBookmarks(int bookmarkId)
+        public async Task<bool> DeleteBookmark(int bookmarkId)
         {
             await BaseSingleton<Network>.Instance.CallApi(string.Format(ConfigValues.WebServiceBookmark, bookmarkId), null, HttpMethodsEnum.Delete);
             return true;
@@ -249,22 +249,22 @@ namespace RalsaTix.Library.DataAccess
             return await HasNotification("email");
         }
 
-        public async Task CreateMobilePushNotfication(NotificationChannelModel channel, string token)
+        public async Task CreateMobilePushNotification(NotificationChannelModel channel, string token)
         {
             await CreateNotification(channel, token);
         }
 
-        public async Task CreateEmailNotfication(NotificationChannelModel channel, string email)
+        public async Task CreateEmailNotification(NotificationChannelModel channel, string email)
         {
             await CreateNotification(channel, email);
         }
 
-        public async Task DeleteMobilePushNotfication()
+        public async Task DeleteMobilePushNotification()
         {
             await DeleteNotification("mobile_push");
         }
 
-        public async Task DeleteEmailNotfication()
+        public async Task DeleteEmailNotification()
         {
             await DeleteNotification("email");
         }

@@ -18,7 +18,7 @@ namespace RalsaTix.Library.Interfaces
         NotificationChannelModel GetNotificationChannel(string appLanguage, string type, out bool isValid);
         BibleVerseModel GetBibleVerse(string bibleVerseId, out bool isValid);
         string GetDisciplineIdFromBookmark(int bookmarkId, out bool isValid);
-        List<BlogPostModel> GetBlogSpotByAuthorId(string authorId, out bool isValid);
+        List<BlogPostModel> GetBlogPostsByAuthorId(string authorId, out bool isValid);
         bool UpdateDiscipline(string disciplineId, int commentsCount);
     }
 }

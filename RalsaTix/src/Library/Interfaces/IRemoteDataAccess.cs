@@ -24,7 +24,7 @@ namespace RalsaTix.Library.Interfaces
         Task<List<BookmarkModel>> GetBookmarks();
         Task<bool> SaveBookmark(BookmarkModel bookmark);
         Task<bool> UpdateBookmark(BookmarkModel bookmark);
-        Task<bool> DeleteBookmarks(int bookmarkId);
+        Task<bool> DeleteBookmark(int bookmarkId);
         Task<bool> CheckDisciplineBookmark(string disciplineId);
         Task<string> GetDisciplineIdFromBookmark(int bookmarkId);
         Task<NotificationChannelModel> GetNotificationChannel(string appLanguage, string type);
@@ -34,12 +34,12 @@ namespace RalsaTix.Library.Interfaces
         Task<List<CommentModel>> GetComments(string disciplineId, int page);
         Task<bool> HasMobileNotification();
         Task<bool> HasEmailNotification();
-        Task CreateMobilePushNotfication(NotificationChannelModel channel, string token);
-        Task DeleteMobilePushNotfication();
-        Task CreateEmailNotfication(NotificationChannelModel channel, string email);
-        Task DeleteEmailNotfication();
+        Task CreateMobilePushNotification(NotificationChannelModel channel, string token);
+        Task DeleteMobilePushNotification();
+        Task CreateEmailNotification(NotificationChannelModel channel, string email);
+        Task DeleteEmailNotification();
         Task<bool> VerifyReceiptGoogle(InAppBillingPurchase purchase);
         Task<bool> VerifyReceiptApple(InAppBillingPurchase purchase);
-        Task<List<BlogPostModel>> GetBlogSpotByAuthorId(string authorId);
+        Task<List<BlogPostModel>> GetBlogPostsByAuthorId(string authorId);
     }
 }

@@ -95,7 +95,7 @@ namespace RalsaTix.Library.Managers
             FirebaseData = ConfigValues.FirebaseData;
             Properties = BaseSingleton<PropertiesData>.Instance;
             // The push token arrives through a callback, possibly after Init returns. Until then
-            // NotificationToken stays null and CreateMobilePushNotfication does nothing.
+            // NotificationToken stays null and CreateMobilePushNotification does nothing.
             DependencyService.Get<ITokenService>().Token(async (token, e) =>
             {
                 NotificationToken = (string)token;
@@ -124,9 +124,9 @@ namespace RalsaTix.Library.Managers
             return await SetLogin(res);
         }
 
-        public async Task<bool> LoginWithApple(AppleAccount appleAcount)
+        public async Task<bool> LoginWithApple(AppleAccount appleAccount)
         {
-            var res = await RemoteData.LoginWithApple(appleAcount);
+            var res = await RemoteData.LoginWithApple(appleAccount);
             return await SetLogin(res);
         }
 
@@ -529,7 +529,7 @@ namespace RalsaTix.Library.Managers
         {
             return await RemoteData.HasEmailNotification();
         }
-        public async Task CreateMobilePushNotfication()
+        public async Task CreateMobilePushNotification()
         {
             var lang = "en";
             var channel = await GetNotificationChannel(lang, "mobile_push");
@@ -537,29 +537,29 @@ namespace RalsaTix.Library.Managers
             // returns without error.
             if (channel != null && !string.IsNullOrEmpty(NotificationToken))
             {
-                await RemoteData.CreateMobilePushNotfication(channel, NotificationToken);
+                await RemoteData.CreateMobilePushNotification(channel, NotificationToken);
             }
         }
 
-        public async Task DeleteMobilePushNotfication()
+        public async Task DeleteMobilePushNotification()
         {
-            await RemoteData.DeleteMobilePushNotfication();
+            await RemoteData.DeleteMobilePushNotification();
         }
 
-        public async Task CreateEmailNotfication()
+        public async Task CreateEmailNotification()
         {
             var lang = "en";
             var channel = await GetNotificationChannel(lang, "email");
             ProfileModel profile = await GetProfile();
             if (profile != null && channel != null)
             {
-                await RemoteData.CreateEmailNotfication(channel, profile.Email);
+                await RemoteData.CreateEmailNotification(channel, profile.Email);
             }
         }
 
-        public async Task DeleteEmailNotfication()
+        public async Task DeleteEmailNotification()
         {
-            await RemoteData.DeleteEmailNotfication();
+            await RemoteData.DeleteEmailNotification();
         }
 
         /// <summary>
@@ -583,21 +583,21 @@ namespace RalsaTix.Library.Managers
             return await RemoteData.CheckDisciplineBookmark(disciplineId);
         }
 
-        public async Task<bool> DeleteBookmarks(int bookmarkId)
+        public async Task<bool> DeleteBookmark(int bookmarkId)
         {
-            return await RemoteData.DeleteBookmarks(bookmarkId);
+            return await RemoteData.DeleteBookmark(bookmarkId);
         }
 
-        public async Task<List<BlogPostModel>> GetBlogSpotByAuthorId(string authorId)
+        public async Task<List<BlogPostModel>> GetBlogPostsByAuthorId(string authorId)
         {
             bool fromCache;
-            var result = CacheData.GetBlogSpotByAuthorId(authorId, out fromCache);
+            var result = CacheData.GetBlogPostsByAuthorId(authorId, out fromCache);
 
             try
             {
                 if (!fromCache)
                 {
-                    result = await RemoteData.GetBlogSpotByAuthorId(authorId);
+                    result = await RemoteData.GetBlogPostsByAuthorId(authorId);
                 }
             }
             catch

@@ -111,7 +111,7 @@ namespace RalsaTix.Library.Navigation
             return CurrentPage.GetView();
         }
 
-        public List<SilentiumApps.Xamarin.Base.Controls.ViewItem> GetListView()
+        public List<SilentiumApps.Xamarin.Base.Controls.ViewItem> GetViewList()
         {
             return CurrentPage.GetViewList();
         }

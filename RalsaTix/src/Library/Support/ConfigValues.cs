@@ -56,7 +56,7 @@ namespace RalsaTix.Library.Support
         public static readonly string RedirectUri = "ralsatix://oauth";
         public static readonly string LoginUrl = BaseUrl + "oauth/authorize?response_type=code&client_id=" + ClientId + "&redirect_uri=" + Uri.EscapeDataString(RedirectUri);
         public static readonly string RegistrationUrl = BaseUrl + "oauth/register?response_type=code&client_id=" + ClientId + "&redirect_uri=" + Uri.EscapeDataString(RedirectUri);
-        public static readonly string[] FacebookPermisions = { "email", "public_profile" };
+        public static readonly string[] FacebookPermissions = { "email", "public_profile" };
         #endregion
 
         #region Web Pages

@@ -109,7 +109,7 @@ namespace RalsaTix.ViewModels.Views
             IsLoading = true;
             try
             {
-                if (await BaseSingleton<DataManager>.Instance.DeleteBookmarks(bookmark.Id))
+                if (await BaseSingleton<DataManager>.Instance.DeleteBookmark(bookmark.Id))
                 {
                     Bookmarks.Remove(bookmark);
                 }

@@ -36,7 +36,7 @@ namespace RalsaTix.ViewModels.Views
             set => SetValue(value);
         }
 
-        public int CarouselPositon
+        public int CarouselPosition
         {
             get => GetValue<int>();
             set => SetValue(value);
@@ -75,9 +75,9 @@ namespace RalsaTix.ViewModels.Views
                 {
                     // The position goes first: the carousel's position command then finds no
                     // list, and only LoadDetail below loads the detail.
-                    CarouselPositon = pageArgs?.DisciplinePositionList ?? 0;
+                    CarouselPosition = pageArgs?.DisciplinePositionList ?? 0;
                     DisciplineViewList = disciplines.Select(d => (View)new DisciplinesDetailView(d)).ToList();
-                    LoadDetail(CarouselPositon);
+                    LoadDetail(CarouselPosition);
                 }
             }
             catch (ServerException ex)

@@ -253,7 +253,7 @@ namespace RalsaTix.ViewModels.Views
                 // The title is set on the main thread because this part can run after an await on
                 // another thread. It is read here, so a missing discipline throws into the generic
                 // catch below rather than on the main thread.
-                string title = Discipline.MediationDateText;
+                string title = Discipline.MeditationDateText;
                 Device.BeginInvokeOnMainThread(() =>
                 {
                     BaseSingleton<PageManager>.Instance.SetTitle(title);
@@ -573,12 +573,12 @@ namespace RalsaTix.ViewModels.Views
         }
 
         /**
-         * ShowImgeCredit()
+         * ShowImageCredit()
          * Show the discipline's image credit in a external link
          * @param state                 Object state   
          */
         [CommandViewModel]
-        public void ShowImgeCredit(object state)
+        public void ShowImageCredit(object state)
         {
             if (this.Discipline != null)
             {

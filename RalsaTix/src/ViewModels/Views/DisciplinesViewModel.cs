@@ -26,7 +26,7 @@ namespace RalsaTix.ViewModels.Views
         /// True until the first Refresh. That first call runs a full Load, as does a later one while
         /// the list is missing; other calls only rebuild the existing list.
         /// </summary>
-        private bool isFirsTime;
+        private bool isFirstTime;
         private bool filterApplied;
         /// <summary>
         /// The text of the search that is applied; later pages of its results use it.
@@ -47,7 +47,7 @@ namespace RalsaTix.ViewModels.Views
         /// Current page of search results. OnSearch resets it to 1.
         /// </summary>
         private int searchPage;
-        public EventHandler SetScrollPositonList;
+        public EventHandler SetScrollPositionList;
         int SelectedIndex;
 
         public LocalizedResources Resources { get; private set; }
@@ -56,11 +56,11 @@ namespace RalsaTix.ViewModels.Views
          * DisciplinesViewModel().
          * Discipline constructor.
          */
-        public DisciplinesViewModel(EventHandler setScrollPositonList)
+        public DisciplinesViewModel(EventHandler setScrollPositionList)
         {
             Resources = BaseSingleton<LocalizedResources>.Instance;
-            isFirsTime = true;
-            this.SetScrollPositonList = setScrollPositonList;
+            isFirstTime = true;
+            this.SetScrollPositionList = setScrollPositionList;
         }
 
         public ObservableCollection<DisciplineModel> DisciplineList
@@ -204,12 +204,12 @@ namespace RalsaTix.ViewModels.Views
          */
         public async void Refresh(BasePageArgs args = null)
         {
-            if (isFirsTime || DisciplineList == null)
+            if (isFirstTime || DisciplineList == null)
             {
-                // Load is async void and is not awaited, so isFirsTime is cleared before loading
+                // Load is async void and is not awaited, so isFirstTime is cleared before loading
                 // finishes.
                 this.Load(args);
-                isFirsTime = false;
+                isFirstTime = false;
             }
             else
             {
@@ -227,7 +227,7 @@ namespace RalsaTix.ViewModels.Views
                 {
                     // Asks the view to scroll back to the item that was opened, then clears the
                     // selection. Clearing it skips navigation because the value is null.
-                    SetScrollPositonList?.Invoke(SelectedDiscipline, EventArgs.Empty);
+                    SetScrollPositionList?.Invoke(SelectedDiscipline, EventArgs.Empty);
                     SelectedDiscipline = null;
                 }
 

@@ -244,17 +244,17 @@ namespace RalsaTix.ViewModels.Views
                             if(currentSettingPushNotification != HasPushNotification)
                             {
                                 if(HasPushNotification)
-                                    await BaseSingleton<DataManager>.Instance.CreateMobilePushNotfication();
+                                    await BaseSingleton<DataManager>.Instance.CreateMobilePushNotification();
                                 else
-                                    await BaseSingleton<DataManager>.Instance.DeleteMobilePushNotfication();
+                                    await BaseSingleton<DataManager>.Instance.DeleteMobilePushNotification();
                             }
 
                             if (currentSettingEmailNotification != HasEmailNotification)
 							{
                                 if(HasEmailNotification)
-                                    await BaseSingleton<DataManager>.Instance.CreateEmailNotfication();
+                                    await BaseSingleton<DataManager>.Instance.CreateEmailNotification();
 								else
-                                    await BaseSingleton<DataManager>.Instance.DeleteEmailNotfication();
+                                    await BaseSingleton<DataManager>.Instance.DeleteEmailNotification();
 							}
 
                             BaseSingleton<AlertManager>.Instance.ShowAlert(Resources["settings_succesmessage_message_text"], Resources["settings_succesmessage_title_text"], Resources["exception_accept_button_text"]);

@@ -214,13 +214,13 @@ namespace RalsaTix.ViewModels.Views
 						// own, so one failing does not stop the other.
 						try
                         {
-                            await BaseSingleton<DataManager>.Instance.CreateMobilePushNotfication();
+                            await BaseSingleton<DataManager>.Instance.CreateMobilePushNotification();
                         }
                         catch { }
 
                         try
                         {
-                            await BaseSingleton<DataManager>.Instance.CreateEmailNotfication();
+                            await BaseSingleton<DataManager>.Instance.CreateEmailNotification();
                         }
                         catch { }
 					}
@@ -274,13 +274,13 @@ namespace RalsaTix.ViewModels.Views
 
                         try
                         {
-                            await BaseSingleton<DataManager>.Instance.CreateMobilePushNotfication();
+                            await BaseSingleton<DataManager>.Instance.CreateMobilePushNotification();
                         }
                         catch { }
 
 						try
                         {
-                            await BaseSingleton<DataManager>.Instance.CreateEmailNotfication();
+                            await BaseSingleton<DataManager>.Instance.CreateEmailNotification();
                         }
                         catch { }
 					}
