@@ -114,18 +114,18 @@ namespace RalsaTix
             {
                 DependencyService.Get<IPictureService>().TakePhoto((sender, e) =>
                    {
-                       byte[] arguments = (byte[])sender;
+                       byte[] imageBytes = (byte[])sender;
 
 
 
                        // The lambda handed to ImageSource makes a new stream each time it is
                        // called, so a reload reads the picture from its start.
-                       Photo = ImageSource.FromStream(() => new MemoryStream(arguments));
+                       Photo = ImageSource.FromStream(() => new MemoryStream(imageBytes));
 
                        // The photo is kept as a data URI, which is what gets passed to
                        // SaveProfileChanges. A camera image of 3 bytes becomes a 4-character
                        // base64 string after the prefix.
-                       this.NewProfileImage = "data:image/jpg;base64," + Convert.ToBase64String(arguments);
+                       this.NewProfileImage = "data:image/jpg;base64," + Convert.ToBase64String(imageBytes);
 
                    });
             }
@@ -133,11 +133,11 @@ namespace RalsaTix
             {
                 DependencyService.Get<IPictureService>().ChoosePhotoFromGallery((sender, e) =>
                {
-                   byte[] arguments = (byte[])sender;
+                   byte[] imageBytes = (byte[])sender;
 
-                   Photo = ImageSource.FromStream(() => new MemoryStream(arguments));
+                   Photo = ImageSource.FromStream(() => new MemoryStream(imageBytes));
 
-                   this.NewProfileImage = "data:image/jpg;base64," + Convert.ToBase64String(arguments);
+                   this.NewProfileImage = "data:image/jpg;base64," + Convert.ToBase64String(imageBytes);
 
 
                });
@@ -156,27 +156,20 @@ namespace RalsaTix
                 // whitespace alert only if HasWhiteSpace reports it.
                 if (!string.IsNullOrWhiteSpace(Name) && !StringAnalyzer.HasWhiteSpace(Name))
                 {
-                    try
-                    {
-                        // Trimming reassigns Name, which runs CheckUserName again; the value
-                        // already passed the whitespace test, so the save button stays enabled.
-                        Name = Name.Trim();
+                    // Trimming reassigns Name, which runs CheckUserName again; the value
+                    // already passed the whitespace test, so the save button stays enabled.
+                    Name = Name.Trim();
 
-                        var existUser = await BaseSingleton<DataManager>.Instance.VerifyUserName(Name);
+                    // A failed check stops the save; the catches below show the error.
+                    var existUser = await BaseSingleton<DataManager>.Instance.VerifyUserName(Name);
 
-                        if (existUser)
-                        {
-                            BaseSingleton<AlertManager>.Instance.ShowAlert(Resources["settings_user_exist"], Resources["title_error"], Resources["exception_accept_button_text"]);
-                            // Cleared here because the early return skips the reset at the end of
-                            // the method.
-                            IsSavingData = false;
-                            return;
-                        }
-                    }
-                    catch
+                    if (existUser)
                     {
-                        // A failed check stops the save; the catches below show the error.
-                        throw;
+                        BaseSingleton<AlertManager>.Instance.ShowAlert(Resources["settings_user_exist"], Resources["title_error"], Resources["exception_accept_button_text"]);
+                        // Cleared here because the early return skips the reset at the end of
+                        // the method.
+                        IsSavingData = false;
+                        return;
                     }
 
                     // Reached only when the name is not taken. A false result leaves the screen

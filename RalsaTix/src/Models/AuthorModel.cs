@@ -54,7 +54,7 @@ namespace RalsaTix.Models
             try
             {
                 Image = _attributes["image"]["versions"]["thumb"].ToString();
-                if (Image == null || string.IsNullOrEmpty(Image))
+                if (string.IsNullOrEmpty(Image))
                     Image = "default_profile_image";
             }
             catch { Image = "default_profile_image"; }

@@ -11,7 +11,7 @@ namespace RalsaTix.Pages
     public partial class FirstProfilePage : ContentPage
     {
         /// <summary>
-        /// Initializes a new instance of the <see cref="T:RalsaTix.Pages.FirstProfilePage" /> class.
+        /// Initializes a new instance of the <see cref="FirstProfilePage"/> class.
         /// </summary>
         public FirstProfilePage()
         {

@@ -47,9 +47,9 @@ namespace RalsaTix.Resources
             CultureInfo.DefaultThreadCurrentUICulture = ci;
         }
 
-		void OnCultureChanged(object s, string ccm)
+		void OnCultureChanged(object sender, string cultureName)
         {
-            CurrentCultureInfo = new CultureInfo(ccm);
+            CurrentCultureInfo = new CultureInfo(cultureName);
 
             // Raising "Item" makes every binding to the indexer fetch its key again in the new
             // culture.
@@ -61,7 +61,7 @@ namespace RalsaTix.Resources
             CurrentCultureInfo = new CultureInfo(culture);
             ResourceManager = new ResourceManager("RalsaTix.Resources.Resource", typeof(LocalizedResources).GetTypeInfo().Assembly);
 
-            MessagingCenter.Subscribe<object, string>(this, "CultureChanged", OnCultureChanged, null);
+            MessagingCenter.Subscribe<object, string>(this, "CultureChanged", OnCultureChanged);
 
             CultureInfo.DefaultThreadCurrentCulture = CurrentCultureInfo;
             CultureInfo.DefaultThreadCurrentUICulture = CurrentCultureInfo;

@@ -97,7 +97,7 @@ namespace RalsaTix.ViewModels
 
                 // Login and registration share OnPopUpLoginClosed, so a non-null sender from
                 // either pop-up is treated as a token and logged in with.
-                BaseSingleton<PageManager>.Instance.OpenLoginPopUp(new EventHandler(OnPopUpLoginClosed));
+                BaseSingleton<PageManager>.Instance.OpenLoginPopUp(OnPopUpLoginClosed);
 
                 IsLoading = false;
             }
@@ -197,7 +197,7 @@ namespace RalsaTix.ViewModels
                 IsLoading = true;
                 isPopUpRegistrationOpen = true;
 
-                BaseSingleton<PageManager>.Instance.OpenRegistrationPopUp(new EventHandler(OnPopUpLoginClosed));
+                BaseSingleton<PageManager>.Instance.OpenRegistrationPopUp(OnPopUpLoginClosed);
 
                 IsLoading = false;
             }
@@ -212,9 +212,7 @@ namespace RalsaTix.ViewModels
 
         string LoadFacebookData()
         {
-            var facebookToken = CrossFacebookClient.Current.ActiveToken;
-
-            return facebookToken;
+            return CrossFacebookClient.Current.ActiveToken;
         }
         #endregion
         #region EVENTS
@@ -258,10 +256,10 @@ namespace RalsaTix.ViewModels
                     // when that pop-up reports it has closed.
                     if (!hasProfile)
                     {
-                        BaseSingleton<PageManager>.Instance.OpenWelcomePopUp(new EventHandler((s, e) => 
+                        BaseSingleton<PageManager>.Instance.OpenWelcomePopUp((s, e) =>
                         {
                             Start();
-                        }));
+                        });
                     }
                     else
                     {
@@ -304,10 +302,10 @@ namespace RalsaTix.ViewModels
 
                     if (!hasProfile)
                     {
-                        BaseSingleton<PageManager>.Instance.OpenWelcomePopUp(new EventHandler((s, e) =>
+                        BaseSingleton<PageManager>.Instance.OpenWelcomePopUp((s, e) =>
                         {
                             Start();
-                        }));
+                        });
                     }
                     else
                     {
@@ -349,10 +347,10 @@ namespace RalsaTix.ViewModels
 
                     if (!hasProfile)
                     {
-                        BaseSingleton<PageManager>.Instance.OpenWelcomePopUp(new EventHandler((s, e) =>
+                        BaseSingleton<PageManager>.Instance.OpenWelcomePopUp((s, e) =>
                         {
                             Start();
-                        }));
+                        });
                     }
                     else
                     {

@@ -12,7 +12,7 @@ namespace RalsaTix.Views
         {
             // The view model must exist before InitializeComponent so the XAML bindings resolve
             // against it; the handler lets it ask the list to scroll to an item.
-            BindingContext = new DisciplinesViewModel(new EventHandler(SetScrollPositionList));
+            BindingContext = new DisciplinesViewModel(SetScrollPositionList);
             InitializeComponent();
             // Replaces the command set by the XAML binding with the one read directly from the
             // view model's indexer, so the entry's return key runs OnSearch even if that binding

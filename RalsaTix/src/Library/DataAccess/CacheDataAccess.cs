@@ -232,7 +232,7 @@ namespace RalsaTix.Library.DataAccess
 
         #endregion
 
-        #region Autor
+        #region Author
 
         /// <summary>
         /// Takes a discipline id, not an author id, and fills the author URL with it.

@@ -166,8 +166,7 @@ namespace RalsaTix.Library.Managers
 
         public async Task<bool> UpdateBookmark(BookmarkModel bookmark)
         {
-            bool result = await RemoteData.UpdateBookmark(bookmark);
-            return result;
+            return await RemoteData.UpdateBookmark(bookmark);
         }
 
         public async Task<ProfileModel> GetProfile(bool forceCheckRecipt = false)

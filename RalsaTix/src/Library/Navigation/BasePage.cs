@@ -36,8 +36,7 @@ namespace RalsaTix.Library.Navigation
 
         public ContentView GetView()
         {
-            if (CurrentView != null) return CurrentView;
-            else return null;
+            return CurrentView;
         }
 
         public int GetViewId()

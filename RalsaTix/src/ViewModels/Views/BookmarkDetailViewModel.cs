@@ -105,7 +105,7 @@ namespace RalsaTix.ViewModels.Views
         [CommandViewModel]
         public void OnEditTapped(object state)
         {
-            BaseSingleton<PageManager>.Instance.OpenBookmarkPopUp(Bookmark, new EventHandler(DoUpdateBookmark));
+            BaseSingleton<PageManager>.Instance.OpenBookmarkPopUp(Bookmark, DoUpdateBookmark);
         }
 
         [CommandViewModel]

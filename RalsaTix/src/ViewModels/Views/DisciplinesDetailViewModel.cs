@@ -291,7 +291,7 @@ namespace RalsaTix.ViewModels.Views
                         try
                         {
                             LectionaryWeek = await BaseSingleton<DataManager>.Instance.GetDisciplineLectionaryWeek(this.Discipline.Id);
-                            HasAudio = LectionaryWeek != null && LectionaryWeek.AudioUrl != null && !string.IsNullOrEmpty(LectionaryWeek.AudioUrl);
+                            HasAudio = LectionaryWeek != null && !string.IsNullOrEmpty(LectionaryWeek.AudioUrl);
                         }
                         catch
                         {
@@ -594,7 +594,7 @@ namespace RalsaTix.ViewModels.Views
         [CommandViewModel]
         public async void PlayDailyDiscipline(object state)
         {
-            if (LectionaryWeek != null && LectionaryWeek.AudioUrl != null && !string.IsNullOrEmpty(LectionaryWeek.AudioUrl))
+            if (LectionaryWeek != null && !string.IsNullOrEmpty(LectionaryWeek.AudioUrl))
             {
                 // Removed before it is added, so repeated taps keep a single handler.
                 MediaManager.CrossMediaManager.Current.StateChanged -= OnDisciplineAudioStateChanged;

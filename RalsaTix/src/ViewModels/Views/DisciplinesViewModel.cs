@@ -148,7 +148,7 @@ namespace RalsaTix.ViewModels.Views
                     {
                         // On iOS this waits a second before replacing the list. The same delay is
                         // used in Refresh.
-                        if(Device.RuntimePlatform == "iOS")
+                        if(Device.RuntimePlatform == Device.iOS)
                         {
                             await Task.Delay(1000);
                         }
@@ -215,7 +215,7 @@ namespace RalsaTix.ViewModels.Views
             {
                 IsLoading = true;
             
-                if (Device.RuntimePlatform == "iOS")
+                if (Device.RuntimePlatform == Device.iOS)
                 {
                     await Task.Delay(1000);
                 }

@@ -93,7 +93,7 @@ namespace RalsaTix.ViewModels.Views
 				profile = await BaseSingleton<DataManager>.Instance.GetProfile(false);
 
 				ProfileName = profile.Name;
-				Photo = (ImageSource)profile.Photo;
+				Photo = profile.Photo;
 
 				// Both notification flags are read from the server and copied into the bound
 				// properties only after both reads succeed.
@@ -146,7 +146,7 @@ namespace RalsaTix.ViewModels.Views
 				{
 					// The picture service passes the image bytes as the event sender; the callback
 					// shows them at once and keeps a data URI for the next save.
-					DependencyService.Get<IPictureService>().TakePhoto(new EventHandler((s, e) =>
+					DependencyService.Get<IPictureService>().TakePhoto((s, e) =>
 					{
                         byte[] payload = (byte[])s;
 
@@ -157,18 +157,18 @@ namespace RalsaTix.ViewModels.Views
 						// actually in.
 						NewProfileImage = "data:image/jpg;base64," + Convert.ToBase64String(payload, 0, payload.Length);
 
-                    }));
+                    });
 				}
                 else if (action.Equals(Resources["first_profile_get_photo_gallery"]))
 				{
-                    DependencyService.Get<IPictureService>().ChoosePhotoFromGallery(new EventHandler((s, e) =>
+                    DependencyService.Get<IPictureService>().ChoosePhotoFromGallery((s, e) =>
                     {
                         byte[] payload = (byte[])s;
 
                         Photo = ImageSource.FromStream(() => new MemoryStream(payload));
                         NewProfileImage = "data:image/jpg;base64," + Convert.ToBase64String(payload, 0, payload.Length);
 
-                    }));
+                    });
 				}
 			}
             catch (Exception) { }

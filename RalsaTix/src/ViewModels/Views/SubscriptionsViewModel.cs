@@ -113,7 +113,7 @@ namespace RalsaTix.ViewModels.Views
 					{
 						// Trials show only their end date; the interval and renew wording are used
 						// for paid plans only.
-						SubscriptionLengthReminder = SubscriptionLengthReminder = string.Format(Resources["subscription_description_trial_text"], System.Globalization.CultureInfo.CurrentCulture.TextInfo.ToTitleCase(Subscription.Until.ToString("MMMM dd, yyyy").ToLower()));
+						SubscriptionLengthReminder = string.Format(Resources["subscription_description_trial_text"], System.Globalization.CultureInfo.CurrentCulture.TextInfo.ToTitleCase(Subscription.Until.ToString("MMMM dd, yyyy").ToLower()));
 					}
 					else
 					{

@@ -8,7 +8,7 @@ using SilentiumApps.Xamarin.Base.Base;
 
 namespace RalsaTix.Views.PopUpViews
 {
-    [XamlCompilationAttribute(XamlCompilationOptions.Compile)]
+    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class AuthorPopUp : ContentView
     {
         #region Constructor
@@ -20,13 +20,13 @@ namespace RalsaTix.Views.PopUpViews
             // InitializeComponent.
             popup.BindingContext = new BookmarkPopUpViewModel();
 
-            float margin = default;
+            float margin = 0;
             var isIphoneX = BaseSingleton<DeviceService>.Instance.IsIphoneX();
 
-            var topMargin = Device.RuntimePlatform == "Android" ? margin + 20 : margin;
-            // Thickness takes left, top, right, bottom, so topMargin lands at the bottom. With
+            var bottomMargin = Device.RuntimePlatform == Device.Android ? margin + 20 : margin;
+            // Thickness takes left, top, right, bottom, so bottomMargin lands at the bottom. With
             // margin 0, Android gets 0,0,0,20 and a notched iPhone gets 0,20,0,0.
-            root.Margin = new Thickness(margin, margin + (isIphoneX ? 20 : 0), margin, topMargin);
+            root.Margin = new Thickness(margin, margin + (isIphoneX ? 20 : 0), margin, bottomMargin);
 
             AuthorNameLabel.Text = author.Name;
             AuthorDescriptionLabel.Text = author.FormattedBioText;

@@ -66,7 +66,7 @@ namespace RalsaTix.Views.PopUpViews
         {
             // The sender carries a bool for keyboard visibility. When visible, the bottom margin
             // grows by 130 and the top loses 30, lifting the frame.
-            if ((bool)sender == true)
+            if ((bool)sender)
                 RootFrame.Margin = new Thickness(margin, margin, margin, marginBottom+130);
             else
                 RootFrame.Margin = new Thickness(margin, margin + 30, margin, marginBottom);

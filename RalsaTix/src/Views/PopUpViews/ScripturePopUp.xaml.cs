@@ -23,11 +23,11 @@ namespace RalsaTix.Views.PopUpViews {
 			// The loader's XAML binds IsVisible and IsLoading to IsLoading on this context, while
 			// Init also sets both properties directly.
 			popup.BindingContext = new BookmarkPopUpViewModel ();
-			var padding = 0f;
+			var margin = 0f;
 			var isIphoneX = BaseSingleton<DeviceService>.Instance.IsIphoneX ();
-			var bottomPadding = Device.RuntimePlatform == Device.Android ? padding + 20f : padding;
+			var bottomMargin = Device.RuntimePlatform == Device.Android ? margin + 20f : margin;
 			// On iPhone X the top margin is 20; Android gets a bottom margin of 20, others 0.
-			root.Margin = new Thickness (padding, padding + (isIphoneX ? 20 : 0), padding, bottomPadding);
+			root.Margin = new Thickness (margin, margin + (isIphoneX ? 20 : 0), margin, bottomMargin);
 			TitleLabel.Text = discipline.ScriptureReference;
 		}
 

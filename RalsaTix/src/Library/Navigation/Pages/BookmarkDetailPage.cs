@@ -15,7 +15,7 @@ namespace RalsaTix.Library.Navigation.Pages
         /// </summary>
         public override void GoDisciplineDetail(PageArgs args = null, bool fromMenu = false)
         {
-            Delegate.ChangePage(BaseSingleton<PageContainer>.Instance.DisciplineDetail, args, (BasePage)this);
+            Delegate.ChangePage(BaseSingleton<PageContainer>.Instance.DisciplineDetail, args, this);
         }
     }
 }

@@ -21,7 +21,7 @@ namespace RalsaTix.Library.Navigation.Pages
         /// </summary>
         public override void GoBookmarkDetail(PageArgs args = null, bool fromMenu = false)
         {
-            Delegate.ChangePage(BaseSingleton<PageContainer>.Instance.BookmarkDetail, args, (BasePage)this);
+            Delegate.ChangePage(BaseSingleton<PageContainer>.Instance.BookmarkDetail, args, this);
         }
     }
 }

@@ -16,7 +16,7 @@ namespace RalsaTix.Library.Navigation.Pages
         /// </summary>
         public override void GoCarouselPage(PageArgs args = null, bool fromMenu = false)
         {
-            Delegate.ChangePage(BaseSingleton<PageContainer>.Instance.Carousel, args, (BasePage)this);
+            Delegate.ChangePage(BaseSingleton<PageContainer>.Instance.Carousel, args, this);
         }
 
         /// <summary>
@@ -24,7 +24,7 @@ namespace RalsaTix.Library.Navigation.Pages
         /// </summary>
         public override void GoDisciplineDetail(PageArgs args = null, bool fromMenu = false)
         {
-            Delegate.ChangePage(BaseSingleton<PageContainer>.Instance.DisciplineDetail, args, (BasePage)this);
+            Delegate.ChangePage(BaseSingleton<PageContainer>.Instance.DisciplineDetail, args, this);
         }
     }
 }

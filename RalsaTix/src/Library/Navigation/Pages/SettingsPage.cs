@@ -19,12 +19,12 @@ namespace RalsaTix.Library.Navigation.Pages
         /// </summary>
         public override void GoContact(PageArgs args = null, bool fromMenu = false)
         {
-            Delegate.ChangePage(BaseSingleton<PageContainer>.Instance.Contact, args, (BasePage)this);
+            Delegate.ChangePage(BaseSingleton<PageContainer>.Instance.Contact, args, this);
         }
 
         public override void GoAbout(PageArgs args = null, bool fromMenu = false)
         {
-            Delegate.ChangePage(BaseSingleton<PageContainer>.Instance.About, args, (BasePage)this);
+            Delegate.ChangePage(BaseSingleton<PageContainer>.Instance.About, args, this);
         }
     }
 }

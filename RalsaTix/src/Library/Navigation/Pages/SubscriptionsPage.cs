@@ -29,7 +29,7 @@ namespace RalsaTix.Library.Navigation.Pages
         /// </summary>
         public override void GoContact(PageArgs args = null, bool fromMenu = false)
         {
-            Delegate.ChangePage(BaseSingleton<PageContainer>.Instance.Contact, args, (BasePage)this);
+            Delegate.ChangePage(BaseSingleton<PageContainer>.Instance.Contact, args, this);
         }
     }
 }
