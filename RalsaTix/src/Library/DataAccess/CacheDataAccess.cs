@@ -31,8 +31,7 @@ namespace RalsaTix.Library.DataAccess
             isValid = false;
             try
             {
-                var url = string.Format(
-                    ConfigValues.WebServiceProfile);
+                var url = ConfigValues.WebServiceProfile;
 
                 var response = Cache.Instance.CallCache(url, out isValid);
 
@@ -458,11 +457,11 @@ namespace RalsaTix.Library.DataAccess
         {
             try
             {
-                var getDiscipline = string.Format(ConfigValues.WebServicesDiscipline, disciplineId);
+                var url = string.Format(ConfigValues.WebServicesDiscipline, disciplineId);
 
                 // Must read through the same URL GetDiscipline uses, or the update lands on a
                 // different cache entry.
-                var disciplineCache = Cache.Instance.CallCache(getDiscipline, out var ci);
+                var disciplineCache = Cache.Instance.CallCache(url, out var ci);
                 var jobject = disciplineCache.JsonObjectResponse;
                 // Stored as a string, matching the form the count is written back into the JSON.
                 jobject["data"]["attributes"]["comments_count"] = commentsCount.ToString();
@@ -471,7 +470,7 @@ namespace RalsaTix.Library.DataAccess
                 disciplineCache.Content = Newtonsoft.Json.JsonConvert.SerializeObject(jobject);
                 Cache.Instance.UpdateCache(disciplineCache);
                 // Re-reads the entry after the update; the result is not used.
-                disciplineCache = Cache.Instance.CallCache(getDiscipline, out var isValid);
+                disciplineCache = Cache.Instance.CallCache(url, out var isValid);
             }
             catch
             {
